@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Immutable;
 using System.Linq;
-using com.beltelor.TLPGame.Analytics;
-using com.beltelor.TLPGame.tlpiab;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.Utilities;
-using com.beltelor.TLPLib.Components.DebugConsole;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELGame.tlpiab;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.Utilities;
+using com.beltelor.LORVARELLib.Components.DebugConsole;
 using Assets.Code.Ads.GreedyGame;
 using Assets.Code.Cars;
 using Assets.Code.GameType;
 using Assets.Code.Models;
 using System.Collections.Generic;
 
-using com.beltelor.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 
 namespace Assets.Code.Init {
   public class ModelsInitPart {
@@ -45,7 +45,7 @@ namespace Assets.Code.Init {
     public ModelsInitPart(
       DataForGameType gameData, IAPStateProvider iab,
       IRxVal<bool> additionalSomethingEverPurchased,
-      TLPAnalytics analytics, ITiming timing, Option<GreedyGamePromotion.Init> ggPromotion
+      LORVARELAnalytics analytics, ITiming timing, Option<GreedyGamePromotion.Init> ggPromotion
     ) {
       timing.openScope("car models");
       var carGroupsList =
@@ -123,7 +123,7 @@ namespace Assets.Code.Init {
 
     static ImmutableArray<WorldModel> createWorldModels(
       IAPStateProvider iab, IEnumerable<WorldBinding> bindings, AllCars cModels,
-      TLPAnalytics analytics, ITiming timing
+      LORVARELAnalytics analytics, ITiming timing
     ) {
       return bindings.Select(w => {
         timing.scopeIteration();

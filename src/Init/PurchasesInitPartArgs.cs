@@ -1,17 +1,17 @@
 using Assets.Code.GameType;
 using Assets.Code.Models;
 using Assets.Code.Screens;
-using com.beltelor.TLPGame.AdNetworks;
-using com.beltelor.TLPGame.Analytics;
-using com.beltelor.TLPGame.tlpiab;
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELGame.AdNetworks;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELGame.tlpiab;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using Assets.Code.Screens.Factories;
 using System.Collections.Immutable;
 
-using com.beltelor.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 
 namespace Assets.Code.Init {
   public class PurchasesInitPartArgs {
@@ -19,13 +19,13 @@ namespace Assets.Code.Init {
     public readonly ImmutableArray<WorldModel> wModels;
     public readonly IRxVal<bool> anythingEverPurchased;
     public readonly IRxVal<bool> unlockedAll;
-    public readonly Future<TLPAds> adsF;
+    public readonly Future<LORVARELAds> adsF;
     public readonly ScreensBinding.Init screens;
     public UIClickForwarder noAds => screens.settings.noAds;
     public readonly GameIAPs iaps;
     public readonly ITLPIAB tlpIab;
     public readonly ScreensInitPart screensInitPart;
-    public readonly TLPAnalytics analytics;
+    public readonly LORVARELAnalytics analytics;
     public readonly DialogFactory dialogFactory;
     public readonly Future<Unit> noAdsDisabled;
     public readonly Act<bool> setSubscriptionActive;
@@ -33,8 +33,8 @@ namespace Assets.Code.Init {
     public PurchasesInitPartArgs(
           ModelsInitPart.AllCars cModels, ImmutableArray<WorldModel> wModels,
           IRxVal<bool> anythingEverPurchased, IRxVal<bool> unlockedAll,
-          Future<TLPAds> adsF, GameIAPs iaps, ITLPIAB tlpIab,
-          ScreensInitPart screensInitPart, TLPAnalytics analytics,
+          Future<LORVARELAds> adsF, GameIAPs iaps, ITLPIAB tlpIab,
+          ScreensInitPart screensInitPart, LORVARELAnalytics analytics,
           DialogFactory dialogFactory, Future<Unit> noAdsDisabled,
           Act<bool> setSubscriptionActive
     ) {

@@ -8,25 +8,25 @@ using Assets.Code.MiniGames;
 using Assets.Code.Models;
 using Assets.Code.Utils;
 using Assets.modules.code_events.Events;
-using com.beltelor.TLPLib.Collection;
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.dispose;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Logger;
-using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.validations;
+using com.beltelor.LORVARELLib.Collection;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Audio;
 
 using static Assets.Code.Screens.Events;
-using static com.beltelor.TLPLib.Components.ComponentLocator;
-using static com.beltelor.TLPLib.Concurrent.UnityCoroutine;
-using static com.beltelor.TLPLib.Extensions.DisposableTrackerExts;
+using static com.beltelor.LORVARELLib.Components.ComponentLocator;
+using static com.beltelor.LORVARELLib.Concurrent.UnityCoroutine;
+using static com.beltelor.LORVARELLib.Extensions.DisposableTrackerExts;
 using Random = UnityEngine.Random;
 
 namespace Assets.Code.Screens {
@@ -84,7 +84,7 @@ namespace Assets.Code.Screens {
       public override bool useBackground => false;
 
       public Init(BalloonPoppingScreenBinding backing, 
-        com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream, 
+        com.beltelor.LORVARELLib.Reactive.IObserver<ScreenEvent> eventStream, 
         NonEmpty<ImmutableList<CarBinding>> possibleCars, 
         RuntimeSceneRefWithComponent<BalloonPoppingScreenBinding> sceneRef, LoadingCoverBinding.Init loading
       ) : base(ScreensEnum.MiniGameBalloonPopping) {

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Immutable;
 using System.Text.RegularExpressions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using Assets.Code.Screens.enums;
 using UnityEngine;
-using UnityEngine.Profiling;
+using Assets.Code.Screens.Exts;
 
 namespace Assets.Code.Screens {
   public abstract class DefaultScreen : IScreen {

@@ -1,7 +1,7 @@
 using System.Collections.Immutable;
 using Assets.Code.Screens.enums;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Screens {

@@ -1,10 +1,10 @@
-using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPGame.AdNetworks;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELGame.AdNetworks;
 
 namespace Assets.Code.Screens {
   public static class IncentivizedScreenHelper {
-    public static IRxVal<bool> hasIncentivized(IRxVal<Option<TLPAds>> adsRx) =>
+    public static IRxVal<bool> hasIncentivized(IRxVal<Option<LORVARELAds>> adsRx) =>
       adsRx.flatMap(adsOpt => adsOpt.fold(
         RxVal.cached(false),
         ads => ads.rewardedAdAvailable

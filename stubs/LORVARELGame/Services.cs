@@ -1,0 +1,55 @@
+// Stand-in for the maker's game services (LORVARELGame): analytics, ads, billing and controller input.
+using System;
+using System.Collections.Generic;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
+using InControl;
+using UnityEngine;
+
+namespace com.beltelor.LORVARELGame.Analytics {
+  public interface IAnalyticsEvent { }
+
+  /** Records and logs the reported events. */
+  public class LORVARELAnalytics {
+    public readonly List<IAnalyticsEvent> reported = new List<IAnalyticsEvent>();
+
+    public void report(IAnalyticsEvent e) {
+      reported.Add(e);
+      Console.Out.WriteLine($"[analytics] {e}");
+    }
+  }
+}
+
+namespace com.beltelor.LORVARELGame.AdNetworks {
+  /** No ad is ever available. */
+  public class LORVARELAds {
+    public IRxVal<bool> rewardedAdAvailable { get; } = RxVal.cached(false);
+  }
+}
+
+namespace com.beltelor.LORVARELGame.tlpiab {
+  public interface ITLPIAB {
+    Future<Option<ITLPIAB>> billingSupported { get; }
+    void restorePurchases();
+  }
+
+  /** Billing on a device that answers unpaid; it restores nothing. */
+  public class TLPIAB : ITLPIAB {
+    public int restoreRequests { get; private set; }
+    public Future<Option<ITLPIAB>> billingSupported { get; }
+    public TLPIAB(bool supported) { billingSupported = Future.successful(supported ? F.some<ITLPIAB>(this) : F.none<ITLPIAB>()); }
+    public void restorePurchases() => restoreRequests++;
+  }
+}
+
+namespace com.beltelor.LORVARELGame.Components.Controller {
+  public class PlayerActions {
+    public readonly PlayerAction b = new PlayerAction(KeyCode.JoystickButton1);
+    public readonly PlayerAction y = new PlayerAction(KeyCode.JoystickButton3);
+  }
+
+  public static class InputController {
+    public static readonly PlayerActions playerActions = new PlayerActions();
+  }
+}
