@@ -23,19 +23,19 @@ namespace com.beltelor.LORVARELGame.Analytics {
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
   /** No ad is ever available. */
-  public class LORVARELAds {
+  public partial class LORVARELAds {
     public IRxVal<bool> rewardedAdAvailable { get; } = RxVal.cached(false);
   }
 }
 
 namespace com.beltelor.LORVARELGame.tlpiab {
-  public interface ITLPIAB {
+  public partial interface ITLPIAB {
     Future<Option<ITLPIAB>> billingSupported { get; }
     void restorePurchases();
   }
 
   /** Billing on a device that answers unpaid; it restores nothing. */
-  public class TLPIAB : ITLPIAB {
+  public partial class TLPIAB : ITLPIAB {
     public int restoreRequests { get; private set; }
     public Future<Option<ITLPIAB>> billingSupported { get; }
     public TLPIAB(bool supported) { billingSupported = Future.successful(supported ? F.some<ITLPIAB>(this) : F.none<ITLPIAB>()); }
@@ -44,7 +44,7 @@ namespace com.beltelor.LORVARELGame.tlpiab {
 }
 
 namespace com.beltelor.LORVARELGame.Components.Controller {
-  public class PlayerActions {
+  public partial class PlayerActions {
     public readonly PlayerAction b = new PlayerAction(KeyCode.JoystickButton1);
     public readonly PlayerAction y = new PlayerAction(KeyCode.JoystickButton3);
   }

@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace com.beltelor.LORVARELLib.Concurrent {
   /** A value that completes once; onComplete runs at once when already completed. */
-  public sealed class Future<A> {
+  public sealed partial class Future<A> {
     List<Act<A>> listeners = new List<Act<A>>();
     public Option<A> value { get; private set; }
     public bool isCompleted => value.isSome;
@@ -52,7 +52,7 @@ namespace com.beltelor.LORVARELLib.Concurrent {
     public override string ToString() => $"Future({value})";
   }
 
-  public static class Future {
+  public static partial class Future {
     public static Future<A> async<A>(out Promise<A> promise) => Future<A>.async(out promise);
     public static Future<A> successful<A>(A a) => Future<A>.successful(a);
   }
@@ -68,7 +68,7 @@ namespace com.beltelor.LORVARELLib.Concurrent {
     public bool tryComplete(A a) => future.tryComplete(a);
   }
 
-  public static class FutureExts {
+  public static partial class FutureExts {
     public static IRxVal<Option<A>> toRxVal<A>(this Future<A> future) {
       var rx = RxRef.a(future.value);
       future.onComplete(a => rx.value = F.some(a));
@@ -82,7 +82,7 @@ namespace com.beltelor.LORVARELLib.Concurrent {
       future.toRxVal().flatMap(opt => opt.getOrElse(RxVal.cached(whileNotCompleted)));
   }
 
-  public static class ASync {
+  public static partial class ASync {
     class Helper : MonoBehaviour { }
 
     static Helper _helper;

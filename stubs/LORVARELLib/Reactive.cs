@@ -77,7 +77,7 @@ namespace com.beltelor.LORVARELLib.Reactive {
     public static IRxRef<A> a<A>(A value) => new RxRef<A>(value);
   }
 
-  public static class RxVal {
+  public static partial class RxVal {
     public static IRxVal<A> cached<A>(A value) => new RxRef<A>(value);
 
     /** Whether any of the values equals searchFor. */
@@ -90,7 +90,7 @@ namespace com.beltelor.LORVARELLib.Reactive {
     }
   }
 
-  public static class ObservableExts {
+  public static partial class ObservableExts {
     public static IDisposable subscribe<A>(this IObservable<A> o, IObserver<A> observer) =>
       o.subscribe(observer.push);
 

@@ -159,7 +159,7 @@ namespace UnityEngine {
     public void StopCoroutine(Coroutine routine) => routine.stop();
   }
 
-  public class ScriptableObject : Object {
+  public partial class ScriptableObject : Object {
     public static T CreateInstance<T>() where T : ScriptableObject => (T) Activator.CreateInstance(typeof(T), true);
   }
 

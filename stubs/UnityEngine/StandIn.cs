@@ -206,14 +206,14 @@ namespace UnityEngine {
     }
   }
 
-  public static class Time {
+  public static partial class Time {
     public static float time { get; internal set; }
     public static float deltaTime { get; internal set; }
   }
 
   public enum KeyCode { None, Escape, Space, Return, JoystickButton1, JoystickButton3 }
 
-  public static class Input {
+  public static partial class Input {
     public static bool GetKeyDown(KeyCode key) => StandIn.pressed.Contains(key);
   }
 }

@@ -31,13 +31,13 @@ namespace UnityEngine {
     public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
   }
 
-  public static class Mathf {
+  public static partial class Mathf {
     public static int CeilToInt(float f) => (int) Math.Ceiling(f);
   }
 
-  public class Camera : Behaviour { }
+  public partial class Camera : Behaviour { }
 
-  public class Sprite : Object { }
+  public partial class Sprite : Object { }
 
   public static class PlayerPrefs {
     static readonly Dictionary<string, object> values = new Dictionary<string, object>();
@@ -52,15 +52,15 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine.UI {
-  public class Graphic : Behaviour {
+  public partial class Graphic : Behaviour {
     public Color color = Color.white;
   }
 
-  public class Image : Graphic {
+  public partial class Image : Graphic {
     public Sprite sprite;
   }
 
-  public class Slider : Behaviour {
+  public partial class Slider : Behaviour {
     public float value;
   }
 }
