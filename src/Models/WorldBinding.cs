@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+namespace Assets.Code.Models {
+  public class WorldBinding : MonoBehaviour {
+    [Serializable] public class PlayerHp { }
+  }
+}
