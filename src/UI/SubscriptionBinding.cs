@@ -15,14 +15,11 @@ using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.validations;
 using DG.Tweening;
 using JetBrains.Annotations;
-using Smooth.Events;
-using TypeSafe.Property;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 using static com.beltelor.LORVARELLib.Functional.F;
 using NonEmptyAttribute = com.beltelor.LORVARELLib.validations.NonEmptyAttribute;
-using Timer = System.Timers.Timer;
 
 namespace Assets.Code.UI {
   public class SubscriptionBinding : MonoBehaviour {
@@ -40,7 +37,7 @@ namespace Assets.Code.UI {
       public UIClickForwarder subButton1 => backing.subscribeButton1;
       public UIClickForwarder subButton2 => backing.subscribeButton2;
       public UIClickForwarder subButton3 => backing.subscribeButton3;
-      public IObservable<Unit> authorizeClicked => _authorizeClicked;
+      public com.beltelor.LORVARELLib.Reactive.IObservable<Unit> authorizeClicked => _authorizeClicked;
 
       const int timerTick = 1;
       readonly WaitForSeconds wait;

@@ -12,8 +12,6 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
-using Button = UnityEngine.UI.Button;
 using AdvancedInspector;
 using com.beltelor.LORVARELGame.Components.Controller;
 using Vector2 = UnityEngine.Vector2;
