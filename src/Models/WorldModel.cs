@@ -61,7 +61,7 @@ namespace Assets.Code.Models {
         c => binding.carTypesCompatibleWithThisWorld.Overlaps(c.types)
       ).ToImmutableArray();
       currentWorldCarsSkinModels =
-        binding.cars.Select(car => CarsSkinModel.a(iab, car)).ToImmutableArray();
+        binding.cars.Select(car => CarsSkinModel.forBinding(iab, car)).ToImmutableArray();
       onLoadCallbacks = binding.GetComponents<IOnLevelLoad>();
       isAdvanced = binding.advancedMode;
 

@@ -1,0 +1,3 @@
+namespace Code {
+  public class GamePrefs { }
+}
