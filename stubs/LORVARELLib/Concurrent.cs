@@ -58,7 +58,7 @@ namespace com.beltelor.LORVARELLib.Concurrent {
   }
 
   public sealed class Promise<A> {
-    readonly Future<A> future;
+    public readonly Future<A> future;
     internal Promise(Future<A> future) { this.future = future; }
 
     public void complete(A a) {

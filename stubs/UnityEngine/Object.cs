@@ -6,8 +6,13 @@ using System.Reflection;
 
 namespace UnityEngine {
   public partial class Object {
-    public string name;
+    string _name;
     internal bool destroyed;
+
+    public string name {
+      get => this is Component c ? c.gameObject.name : _name;
+      set { if (this is Component c) c.gameObject.name = value; else _name = value; }
+    }
 
     public static implicit operator bool(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
 

@@ -1,0 +1,36 @@
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Reactive;
+using JetBrains.Annotations;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Code.Screens.Coins {
+  public class GameCoinsView : MonoBehaviour {
+    [SerializeField, NotNull] Text coinsText;
+    [SerializeField, NotNull] UIClickForwarder buyButton;
+
+    /** Shows the coins, and the buy button while the player can buy coins later. */
+    public GameCoinsView init(IRxVal<int> coins, IRxVal<bool> canBuyLater) {
+      coins.subscribeWhileAlive(gameObject, c => coinsText.text = c.ToString());
+      canBuyLater.subscribeWhileAlive(gameObject, buyButton.gameObject.SetActive);
+      return this;
+    }
+  }
+}
+
+namespace Assets.Code.Screens.Lottery {
+  public class BuyBoxButton : MonoBehaviour {
+    [SerializeField, NotNull] GameObject available;
+
+    public class Init {
+      public readonly IRxVal<bool> isAvailable;
+
+      /** Available when the coins reach the box price or a free box is there. */
+      public Init(BuyBoxButton backing, IRxVal<int> coins, int boxPrice, IRxVal<int> freeBoxes) {
+        isAvailable = coins.zip(freeBoxes).map(t => t._1 >= boxPrice || t._2 > 0);
+        isAvailable.subscribeWhileAlive(backing.gameObject, backing.available.SetActive);
+      }
+    }
+  }
+}
