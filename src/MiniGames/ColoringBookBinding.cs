@@ -2,7 +2,6 @@ using Assets.Code.Screens;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
 using com.beltelor.LORVARELGame.Components;
-using com.beltelor.LORVARELLib.Components.ScrollRect;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;

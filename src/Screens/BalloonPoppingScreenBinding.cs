@@ -6,7 +6,6 @@ using AdvancedInspector;
 using Assets.Code.Cars;
 using Assets.Code.MiniGames;
 using Assets.Code.Models;
-using Assets.Code.Utils;
 using Assets.modules.code_events.Events;
 using com.beltelor.LORVARELLib.Collection;
 using com.beltelor.LORVARELLib.Components;
@@ -23,11 +22,9 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Audio;
 
-using static Assets.Code.Screens.Events;
-using static com.beltelor.LORVARELLib.Components.ComponentLocator;
+using Assets.Code.Screens.Events;
+using Assets.Code.Screens.enums;
 using static com.beltelor.LORVARELLib.Concurrent.UnityCoroutine;
-using static com.beltelor.LORVARELLib.Extensions.DisposableTrackerExts;
-using Random = UnityEngine.Random;
 
 namespace Assets.Code.Screens {
   public class BalloonPoppingScreenBinding : ScreenBehaviour, IMB_OnDrawGizmosSelected {

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Assets.Code.MiniGames {
+  /** A piece that goes into its hole. */
+  public class Shape : MonoBehaviour { }
+}

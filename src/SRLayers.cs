@@ -1,0 +1,4 @@
+/** The game's physics layers. */
+public enum SRLayers {
+  Terrain = 8
+}
