@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using Assets.Code.Cars;
+using Assets.Code.Screens;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.unity_serialization;
 using JetBrains.Annotations;
@@ -47,6 +48,9 @@ namespace Assets.Code.Models {
     [SerializeField] bool _alwaysUnlocked, _advancedMode;
     [SerializeField, NotNull] Achievements[] _achievements;
     [SerializeField] UnityOptionBlockLevels _levelsFromBlocks = new UnityOptionBlockLevels();
+    [SerializeField, NotNull] CarSelectScreenBase _carSelectScreenPrefab;
+    [SerializeField, NotNull] LevelSelectScreen _levelSelectScreenPrefab;
+    [SerializeField, NotNull] LevelFinishedScreenBase _finishScreenPrefab;
 
     public string prefix => _prefix;
     public string iapData => _iapData;
@@ -58,6 +62,9 @@ namespace Assets.Code.Models {
     public bool alwaysUnlocked => _alwaysUnlocked;
     public bool advancedMode => _advancedMode;
     public UnityOption<BlockLevels> levelsFromBlocks => _levelsFromBlocks;
+    public CarSelectScreenBase carSelectScreenPrefab => _carSelectScreenPrefab;
+    public LevelSelectScreen levelSelectScreenPrefab => _levelSelectScreenPrefab;
+    public LevelFinishedScreenBase finishScreenPrefab => _finishScreenPrefab;
     /** Known after init(): a world made of blocks has as many levels as its block levels. */
     public int numberOfLevels { get; private set; }
 

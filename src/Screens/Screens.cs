@@ -1,0 +1,124 @@
+using System.Collections.Immutable;
+using Assets.Code.Ads.GreedyGame;
+using Assets.Code.Configuration;
+using Assets.Code.Models;
+using Assets.Code.Screens.enums;
+using Assets.Code.Screens.Events;
+using Assets.Code.Sounds;
+using com.beltelor.LORVARELGame.AdNetworks;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
+using JetBrains.Annotations;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Code.Screens {
+  /** Runtime part of a screen prefab that shows its GameObject. */
+  public abstract class ScreenInit<B> : DefaultScreen, IUsableScreen where B : ScreenBehaviour {
+    protected readonly B backing;
+    public override GameObject gameObject => backing.gameObject;
+    protected ScreenInit(B backing, ScreensEnum type) : base(type) { this.backing = backing; }
+  }
+
+  /** A part of a world-bound screen that shows something of its world. */
+  public interface IWorldBoundedScreenElement {
+    void init(WorldModel world);
+  }
+
+  public class WorldStarsText : MonoBehaviour, IWorldBoundedScreenElement {
+    [SerializeField, NotNull] Text text;
+
+    public void init(WorldModel world) =>
+      world.totalStars.subscribeWhileAlive(gameObject, stars => text.text = stars.ToString());
+  }
+
+  public class StartScreen : ScreenBehaviour {
+    public class Init : ScreenInit<StartScreen> {
+      public Init(StartScreen backing) : base(backing, ScreensEnum.Start) { }
+    }
+  }
+
+  public class WorldSelectScreen : ScreenBehaviour {
+    public class Init : ScreenInit<WorldSelectScreen> {
+      public Init(
+        WorldSelectScreen backing, ImmutableArray<WorldModel> worlds, Camera canvasCamera, IRxVal<ScreenPosition> mouse
+      ) : base(backing, ScreensEnum.WorldSelect) { }
+    }
+  }
+
+  public class NoAdsScreen : ScreenBehaviour {
+    public class Init : ScreenInit<NoAdsScreen> {
+      public Init(NoAdsScreen backing) : base(backing, ScreensEnum.NoAds) { }
+    }
+  }
+
+  public class ParentalGateScreen : ScreenBehaviour {
+    public class Init : ScreenInit<ParentalGateScreen> {
+      public Init(ParentalGateScreen backing) : base(backing, ScreensEnum.ParentalGate) { }
+    }
+  }
+
+  public class AboutScreen : ScreenBehaviour {
+    public class Init : ScreenInit<AboutScreen> {
+      public Init(
+        AboutScreen backing, IObserver<ScreenEvent> eventStream, DataCollectionAllowed dataCollectionAllowed,
+        Factories.DialogFactory dialogFactory
+      ) : base(backing, ScreensEnum.About) { }
+    }
+  }
+
+  public class CarSelectScreenBase : ScreenBehaviour {
+    public Init createScreen(
+      WorldModel world, IGameSpecificConfig gameConfig, Future<LORVARELAds> ads, LORVARELAnalytics analytics,
+      Option<CarUnlocksController> carUnlocksControllerOpt, Camera canvasCamera, IRxVal<ScreenPosition> mouse,
+      Option<GreedyGamePromotion.Init> ggPromotion
+    ) => new Init(this);
+
+    public class Init : ScreenInit<CarSelectScreenBase> {
+      public Init(CarSelectScreenBase backing) : base(backing, ScreensEnum.CarSelect) { }
+    }
+  }
+
+  public class LevelSelectScreen : ScreenBehaviour {
+    public Init createScreen(
+      IObserver<ScreenEvent> eventStream, WorldModel world, Camera canvasCamera, IRxVal<ScreenPosition> mouse
+    ) => new Init(this);
+
+    public class Init : ScreenInit<LevelSelectScreen> {
+      public Init(LevelSelectScreen backing) : base(backing, ScreensEnum.LevelSelect) { }
+    }
+  }
+
+  public class LevelFinishedScreenBase : ScreenBehaviour {
+    public Init createScreen(
+      IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig gameConfig,
+      GameConfigCommon commonConfig, LORVARELAnalytics analytics, Option<GameCoinsModel> coinsModelOpt,
+      Option<SoundInfo> watchAdToGetMoreCoinsSound, Future<LORVARELAds> ads
+    ) => new Init(this);
+
+    public class Init : ScreenInit<LevelFinishedScreenBase> {
+      public Init(LevelFinishedScreenBase backing) : base(backing, ScreensEnum.LevelFinished) { }
+    }
+  }
+}
+
+namespace Assets.Code.Screens.Traits {
+  /** A screen with a button that buys the whole game. */
+  public interface IHasBuyWholeGameButton : IScreen { }
+}
+
+namespace Assets.Code.Screens.Factories {
+  public class DialogFactory { }
+}
+
+namespace Assets.Code.Configuration {
+  public interface IGameSpecificConfig { }
+
+  public class GameConfigCommon : ScriptableObject { }
+
+  public class DataCollectionAllowed { }
+}
