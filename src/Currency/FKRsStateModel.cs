@@ -47,7 +47,7 @@ namespace Assets.Code.Configuration {
       PrefVal.player.boolean("local-notifications", true).toRxRef();
   }
 
-  public class FKRsGameConfig : ScriptableObject {
+  public class FKRsGameConfig : ScriptableObject, IGameSpecificConfig {
     [Serializable] public class Lottery {
       [SerializeField] int _boxPrice;
       public int boxPrice => _boxPrice;

@@ -27,7 +27,8 @@ namespace Assets.Code.GameType {
   }
 
   [Serializable] public class GameIAPs {
-    [SerializeField, NotNull] string _noAds = "";
+    [SerializeField, NotNull] string _noAds = "", _subscription = "";
     public string noAds => _noAds;
+    public string subscription => _subscription;
   }
 }

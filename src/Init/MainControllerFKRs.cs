@@ -13,7 +13,6 @@ using System.Collections.Immutable;
 using System.Linq;
 using Code.Screens.Forwarded;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELGame.Purchases;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;

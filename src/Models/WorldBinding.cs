@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using Assets.Code.Cars;
+using Assets.Code.Init.LocalNotification;
 using Assets.Code.Screens;
 using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.unity_serialization;
 using JetBrains.Annotations;
 using UnityEngine;
@@ -48,6 +50,8 @@ namespace Assets.Code.Models {
     [SerializeField] bool _alwaysUnlocked, _advancedMode;
     [SerializeField, NotNull] Achievements[] _achievements;
     [SerializeField] UnityOptionBlockLevels _levelsFromBlocks = new UnityOptionBlockLevels();
+    [SerializeField] float _unlockDelayHours;
+    [SerializeField, NotNull] LocalNotificationTexts _notificationTexts = new LocalNotificationTexts();
     [SerializeField, NotNull] CarSelectScreenBase _carSelectScreenPrefab;
     [SerializeField, NotNull] LevelSelectScreen _levelSelectScreenPrefab;
     [SerializeField, NotNull] LevelFinishedScreenBase _finishScreenPrefab;
@@ -62,6 +66,10 @@ namespace Assets.Code.Models {
     public bool alwaysUnlocked => _alwaysUnlocked;
     public bool advancedMode => _advancedMode;
     public UnityOption<BlockLevels> levelsFromBlocks => _levelsFromBlocks;
+    /** Unlocks for good this long after the first start, when set. */
+    public Option<TimeSpan> unlockDelay =>
+      _unlockDelayHours > 0 ? F.some(TimeSpan.FromHours(_unlockDelayHours)) : F.none<TimeSpan>();
+    public LocalNotificationTexts notificationTexts => _notificationTexts;
     public CarSelectScreenBase carSelectScreenPrefab => _carSelectScreenPrefab;
     public LevelSelectScreen levelSelectScreenPrefab => _levelSelectScreenPrefab;
     public LevelFinishedScreenBase finishScreenPrefab => _finishScreenPrefab;

@@ -1,12 +1,16 @@
 using System.Collections.Immutable;
+using System.Linq;
 using Assets.Code.Ads.GreedyGame;
 using Assets.Code.Configuration;
 using Assets.Code.Models;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
+using Assets.Code.Screens;
 using Assets.Code.Sounds;
+using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Extensions;
@@ -37,7 +41,10 @@ namespace Assets.Code.Screens {
   }
 
   public class StartScreen : ScreenBehaviour {
+    [SerializeField, NotNull] UIClickForwarder settings;
+
     public class Init : ScreenInit<StartScreen> {
+      public UIClickForwarder settingsButton => backing.settings;
       public Init(StartScreen backing) : base(backing, ScreensEnum.Start) { }
     }
   }
@@ -118,7 +125,23 @@ namespace Assets.Code.Screens.Factories {
 namespace Assets.Code.Configuration {
   public interface IGameSpecificConfig { }
 
-  public class GameConfigCommon : ScriptableObject { }
+  public class GameConfigCommon : ScriptableObject {
+    [SerializeField] float _subscriptionCountdown = 10;
+    [SerializeField, NotNull] string _xPromoBaseUrl = "";
+    [SerializeField, NotNull] string[] _xPromoIconUrls = { };
+    [SerializeField, NotNull] PausePanelBinding _pausePanelPrefab;
+
+    public PausePanelBinding pausePanelPrefab => _pausePanelPrefab;
+
+    public SubscriptionData subscription => new SubscriptionData(
+      new Duration(_subscriptionCountdown),
+      new TLPXPromoStatefulConfig(
+        new TLPXPromoStatefulConfig.Shared(new Url(_xPromoBaseUrl)),
+        _xPromoIconUrls.Select(url => new TLPXPromoStatefulConfig.App(new TLPXPromoStatefulConfig.GridButtonSettings(url)))
+          .ToArray()
+      )
+    );
+  }
 
   public class DataCollectionAllowed { }
 }

@@ -22,6 +22,9 @@ namespace com.beltelor.LORVARELGame.Analytics {
 }
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
+  /** Offers nothing. */
+  public class Offerwall { }
+
   /** No ad is ever available. */
   public partial class LORVARELAds {
     public IRxVal<bool> rewardedAdAvailable { get; } = RxVal.cached(false);

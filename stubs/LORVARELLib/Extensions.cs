@@ -13,7 +13,13 @@ namespace com.beltelor.LORVARELLib.Extensions {
     public static IEnumerable<B> collect<A, B>(this IEnumerable<A> enumerable, Fn<A, Option<B>> f) =>
       enumerable.SelectMany(a => f(a));
 
-    public static A clone<A>(this A component) where A : Component => UnityEngine.Object.Instantiate(component);
+    public static A clone<A>(
+      this A component, Vector3? position = null, Quaternion? rotation = null, Transform parent = null
+    ) where A : Component {
+      var clone = parent ? UnityEngine.Object.Instantiate(component, parent) : UnityEngine.Object.Instantiate(component);
+      if (position.HasValue) clone.transform.position = position.Value;
+      return clone;
+    }
 
     /** Subscribes while the game object lives. */
     public static IDisposable subscribeWhileAlive<A>(this Reactive.IObservable<A> o, GameObject go, Act<A> f) {

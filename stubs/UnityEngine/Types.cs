@@ -31,6 +31,8 @@ namespace UnityEngine {
     public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
   }
 
+  public struct Quaternion { }
+
   public static partial class Mathf {
     public static int CeilToInt(float f) => (int) Math.Ceiling(f);
   }

@@ -1,3 +1,4 @@
+using Assets.Code.Screens.enums;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Reactive;
@@ -19,7 +20,27 @@ namespace Assets.Code.Screens.Coins {
   }
 }
 
+namespace Assets.Code.Screens.Coins {
+  public class BuyCoinsScreen : ScreenBehaviour {
+    public class Init : ScreenInit<BuyCoinsScreen> {
+      public Init(BuyCoinsScreen backing) : base(backing, ScreensEnum.BuyCoins) { }
+    }
+  }
+}
+
 namespace Assets.Code.Screens.Lottery {
+  public class BuyBoxScreen : ScreenBehaviour {
+    public class Init : ScreenInit<BuyBoxScreen> {
+      public Init(BuyBoxScreen backing) : base(backing, ScreensEnum.BuyBox) { }
+    }
+  }
+
+  public class LotteryScreen : ScreenBehaviour {
+    public class Init : ScreenInit<LotteryScreen> {
+      public Init(LotteryScreen backing) : base(backing, ScreensEnum.Lottery) { }
+    }
+  }
+
   public class BuyBoxButton : MonoBehaviour {
     [SerializeField, NotNull] GameObject available;
 

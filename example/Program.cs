@@ -1,0 +1,73 @@
+// Does Unity's part: builds the main scene in code, runs frames and prints what the game shows.
+using System;
+using System.Linq;
+using Assets.Code.Cars;
+using Assets.Code.Configuration;
+using Assets.Code.Daily;
+using Assets.Code.GameType;
+using Assets.Code.Init;
+using Assets.Code.MiniGames;
+using Assets.Code.Models;
+using Assets.Code.Screens;
+using Assets.Code.Screens.Coins;
+using Assets.Code.Screens.Lottery;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Utilities;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Example {
+  public static class MainScene {
+    public const string coloringBookScene = "Assets/Scenes/ColoringBook.unity";
+
+    /** The main scene's objects, with their serialized fields set as the editor would. */
+    public static (MainFKRs main, ScreensBinding screens, Transform buttons) build(params WorldBinding[] moreWorlds) {
+      var car = StandIn.prefab<CarBinding>("car");
+      var world = StandIn.prefab<WorldBinding>("forest");
+      StandIn.set(StandIn.set(StandIn.set(world, "_prefix", "forest"), "_cars", new[] { car }), "_unlockedCarCount", 1);
+
+      var coloringBook = StandIn.prefab<ColoringBookBinding>();
+      StandIn.registerScene(coloringBookScene, () => Object.Instantiate(coloringBook));
+      var menu = StandIn.prefab<MiniGamesScreen>("mini games");
+      StandIn.set(menu, "coloringBookScene", StandIn.set(new ColoringBookSceneRef(), "_scenePath", coloringBookScene));
+      var miniGames = ScriptableObject.CreateInstance<MiniGamesData>();
+      StandIn.set(StandIn.set(miniGames, "_screenPrefab", menu), "_buttonPrefab", StandIn.prefab<UIClickForwarder>("mini games button"));
+
+      var gameData = ScriptableObject.CreateInstance<DataForGameTypeFKR>();
+      StandIn.set(gameData, "_worlds", moreWorlds.Prepend(world).ToArray());
+      StandIn.set(StandIn.set(gameData.miniGames, "_isSome", true), "_value", miniGames);
+      foreach (var (field, prefab) in new (string, Component)[] {
+        ("_gameCoinsView", StandIn.prefab<GameCoinsView>("coins")),
+        ("_buyCoinsScreen", StandIn.prefab<BuyCoinsScreen>()),
+        ("_buyBoxScreen", StandIn.prefab<BuyBoxScreen>()),
+        ("_lotteryButton", StandIn.prefab<BuyBoxButton>("buy box")),
+        ("_dailyRewards", StandIn.prefab<DailyRewards>()),
+        ("_lotteryScreen", StandIn.prefab<LotteryScreen>())
+      }) StandIn.set(gameData.currencyModule, field, prefab);
+
+      var screens = Object.Instantiate(StandIn.prefab<ScreensBinding>("screens"));
+      screens.GetComponentsInChildren<AboutScreen>()[0].gameObject.SetActive(false);
+      screens.GetComponentsInChildren<Assets.Code.UI.SubscriptionBinding>()[0].gameObject.SetActive(false);
+      var buttons = new GameObject("buttons").transform;
+      var main = new GameObject("main").AddComponent<MainFKRs>();
+      foreach (var (field, value) in new (string, object)[] {
+        ("gameData", gameData), ("gameConfig", ScriptableObject.CreateInstance<FKRsGameConfig>()),
+        ("gameConfigCommon", ScriptableObject.CreateInstance<GameConfigCommon>()), ("screens", screens),
+        ("additionalButtonsPanel", buttons), ("mainCamera", new GameObject("camera").AddComponent<Camera>()),
+        ("loadingCover", Object.Instantiate(StandIn.prefab<LoadingCoverBinding>())), ("loadingText", new Sprite())
+      }) StandIn.set(main, field, value);
+      return (main, screens, buttons);
+    }
+
+    static void Main() {
+      AppUtils.targetPlatform = AppTargetPlatform.Android;
+      var (_, screens, buttons) = build();
+      StandIn.run(1);
+      Console.WriteLine("Shown screens: " + string.Join(", ", shown(screens.transform)));
+      Console.WriteLine("Buttons panel: " + string.Join(", ", shown(buttons)));
+    }
+
+    static System.Collections.Generic.IEnumerable<string> shown(Transform parent) =>
+      Enumerable.Range(0, parent.childCount).Select(parent.GetChild).Where(t => t.gameObject.activeSelf).Select(t => t.name);
+  }
+}

@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using Assets.Code.Configuration;
+using Assets.Code.Init.LocalNotification;
+using Assets.Code.MiniGames;
+using Assets.Code.Models;
+using Assets.Code.Screens;
+using Assets.Code.Screens.Coins;
+using Assets.Code.UI;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Utilities;
+using Example;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UTNotifications;
+using Xunit;
+
+namespace Game.Tests {
+  public class StartTests {
+    public StartTests() { AppUtils.targetPlatform = AppTargetPlatform.Android; }
+
+    static (ScreensBinding screens, Transform buttons) start(params WorldBinding[] worlds) {
+      var (_, screens, buttons) = MainScene.build(worlds);
+      StandIn.run(0.5f);
+      return (screens, buttons);
+    }
+
+    static WorldBinding world(string prefix, float unlockDelayHours) =>
+      StandIn.set(StandIn.set(StandIn.prefab<WorldBinding>(), "_prefix", prefix), "_unlockDelayHours", unlockDelayHours);
+
+    static bool shown<T>(Component root) where T : Component =>
+      root.GetComponentsInChildren<T>(true).Any(c => c.gameObject.activeSelf);
+
+    static void click(Component root, string name) =>
+      root.GetComponentsInChildren<UIClickForwarder>(true).First(f => f.name == name).OnPointerClick(new PointerEventData());
+
+    [Fact]
+    public void startShowsStartScreenCoinsAndBanner() {
+      var (screens, buttons) = start();
+      Assert.True(shown<StartScreen>(screens));
+      Assert.False(shown<SettingsScreen>(screens));
+      Assert.True(shown<SubscriptionBinding>(screens));
+      Assert.Equal("0", buttons.GetComponentsInChildren<UnityEngine.UI.Text>()[0].text);
+      Assert.True(shown<UIClickForwarder>(buttons.GetComponentsInChildren<GameCoinsView>()[0]));
+    }
+
+    [Fact]
+    public void buyCoinsLaterNeedsBilling() {
+      AppUtils.targetPlatform = AppTargetPlatform.Standalone;
+      var (_, buttons) = start();
+      Assert.False(shown<UIClickForwarder>(buttons.GetComponentsInChildren<GameCoinsView>()[0]));
+    }
+
+    [Fact]
+    public void navigationThroughEvents() {
+      var (screens, buttons) = start();
+      click(screens.GetComponentsInChildren<StartScreen>()[0], "settings");
+      Assert.True(shown<SettingsScreen>(screens) && !shown<StartScreen>(screens));
+      click(screens.GetComponentsInChildren<SettingsScreen>()[0], "about");
+      Assert.True(shown<AboutScreen>(screens) && !shown<SettingsScreen>(screens));
+      for (var i = 0; i < 2; i++) {
+        StandIn.press(KeyCode.Escape);
+        StandIn.frame();
+      }
+      Assert.True(shown<StartScreen>(screens) && !shown<AboutScreen>(screens) && !shown<SettingsScreen>(screens));
+
+      click(buttons, "mini games button");
+      var menu = screens.GetComponentsInChildren<MiniGamesScreen>(true)[0];
+      Assert.True(menu.gameObject.activeSelf);
+      click(menu, "coloringBookButton");
+      Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByPath(MainScene.coloringBookScene)
+        .GetRootGameObjects().Single(go => go.GetComponent<ColoringBookBinding>()).activeSelf);
+      Assert.False(menu.gameObject.activeSelf);
+
+      click(screens.GetComponentsInChildren<SubscriptionBinding>().Single(), "authorizeButton");
+      Assert.True(shown<ParentalGateScreen>(screens));
+    }
+
+    [Fact]
+    public void notifications() {
+      start(world("locked", 1000));
+      var scheduled = Manager.Instance.scheduled;
+      Assert.Equal(
+        new[] { LocalNotificationId.WORLD_UNLOCK.id, LocalNotificationId.DAILY_REWARD.id },
+        scheduled.Select(s => s.notification.id)
+      );
+      var console = Console.Out;
+      Func<ReceivedNotification, string> receive = n => {
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try { Manager.Instance.receive(n); }
+        finally { Console.SetOut(console); }
+        return log.ToString();
+      };
+      Assert.Contains(nameof(AE_LocalNotificationOpened), receive(scheduled[0].notification));
+      Assert.DoesNotContain(nameof(AE_LocalNotificationOpened), receive(new ReceivedNotification(3, "", "", null)));
+
+      Settings.localNotificationsEnabled.value = false;
+      Assert.Empty(scheduled);
+      Settings.localNotificationsEnabled.value = true;
+    }
+
+    [Fact]
+    public void timedWorldUnlocksWhenItsTimeHasCome() {
+      PlayerPrefs.SetString("first-start", DateTime.Now.AddHours(-2).Ticks.ToString());
+      start(world("timed", 1), world("later", 3));
+      Assert.Equal(1, PlayerPrefs.GetInt("permanent|timed"));
+      Assert.Equal(0, PlayerPrefs.GetInt("permanent|later"));
+    }
+  }
+}
