@@ -29,7 +29,6 @@ namespace com.beltelor.LORVARELLib.Functional {
       isSome = true;
     }
 
-    public bool isNone => !isSome;
     public A get => isSome ? value : throw new InvalidOperationException("Option#get on None");
     public A getOrElse(A orElse) => isSome ? value : orElse;
     public B fold<B>(B ifNone, Fn<A, B> ifSome) => isSome ? ifSome(value) : ifNone;
@@ -63,7 +62,6 @@ namespace com.beltelor.LORVARELLib.Functional {
     public bool isLeft => !isRight;
     public A __unsafeGetLeft => left;
     public B __unsafeGetRight => right;
-    public Option<A> leftValue => isLeft ? F.some(left) : Option<A>.None;
     public Option<B> rightValue => isRight ? F.some(right) : Option<B>.None;
     public override string ToString() => isRight ? $"Right({right})" : $"Left({left})";
   }

@@ -12,13 +12,11 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 namespace com.beltelor.LORVARELLib.Components {
-  /** Forwards pointer downs and ups (and clicks) that Unity's event system delivers to this object. */
-  public class UIDownUpForwarder : UIClickForwarder, IPointerDownHandler, IPointerUpHandler {
-    readonly Subject<Unit> _onDown = new Subject<Unit>(), _onUp = new Subject<Unit>();
+  /** Forwards pointer downs (and clicks) that Unity's event system delivers to this object. */
+  public class UIDownUpForwarder : UIClickForwarder, IPointerDownHandler {
+    readonly Subject<Unit> _onDown = new Subject<Unit>();
     public Reactive.IObservable<Unit> onDown => _onDown;
-    public Reactive.IObservable<Unit> onUp => _onUp;
     public void OnPointerDown(PointerEventData eventData) => _onDown.push(F.unit);
-    public void OnPointerUp(PointerEventData eventData) => _onUp.push(F.unit);
   }
 }
 

@@ -11,13 +11,10 @@ namespace UnityEngine.SceneManagement {
     internal readonly List<GameObject> roots = new List<GameObject>();
     internal Scene(string path) { this.path = path; }
     public string name => System.IO.Path.GetFileNameWithoutExtension(path);
-    public bool isLoaded => SceneManager.loaded.Contains(this);
     public GameObject[] GetRootGameObjects() => roots.Where(go => go).ToArray();
   }
 
-  public class AsyncOperation : YieldInstruction {
-    public bool isDone => true;
-  }
+  public class AsyncOperation : YieldInstruction { }
 
   public static class SceneManager {
     internal static readonly List<Scene> loaded = new List<Scene> { new Scene("Assets/Scenes/Main.unity") };
@@ -40,11 +37,6 @@ namespace UnityEngine.SceneManagement {
         scene.roots.AddRange(StandIn.created.Where(go => go.transform.parent == null));
       }
       finally { StandIn.created = null; }
-    }
-
-    public static AsyncOperation LoadSceneAsync(string pathOrName, LoadSceneMode mode = LoadSceneMode.Single) {
-      LoadScene(pathOrName, mode);
-      return new AsyncOperation();
     }
 
     public static AsyncOperation UnloadSceneAsync(string path) {

@@ -51,5 +51,4 @@ namespace UnityEngine.UI {
 
 namespace UnityEngine.EventSystems {
   public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
-  public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
 }
