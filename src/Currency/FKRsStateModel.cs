@@ -14,13 +14,8 @@ namespace Assets.Code.Currency {
     public readonly GameCoinsModel gameCoins = new GameCoinsModel();
     public readonly GameFreeBoxes gameFreeBoxes = new GameFreeBoxes();
     public readonly DailyRewardsModel dailyRewardsModel = new DailyRewardsModel();
-    readonly IRxVal<bool> rewardedAdAvailable;
-    readonly LORVARELAnalytics analytics;
 
-    public FKRsStateModel(IRxVal<bool> rewardedAdAvailable, LORVARELAnalytics analytics) {
-      this.rewardedAdAvailable = rewardedAdAvailable;
-      this.analytics = analytics;
-    }
+    public FKRsStateModel(IRxVal<bool> rewardedAdAvailable, LORVARELAnalytics analytics) { }
   }
 
   public class GameFreeBoxes {

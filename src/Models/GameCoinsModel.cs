@@ -13,19 +13,9 @@ namespace Assets.Code.Models {
 
   /** Unlocks new cars on the car select screen. */
   public class CarUnlocksController {
-    readonly NewCarUnlockingModel model;
-    readonly Func<bool> hasLockedCars;
-    readonly LocalNotifications notifications;
-    readonly LORVARELAnalytics analytics;
-
     public CarUnlocksController(
       NewCarUnlockingModel model, Func<bool> hasLockedCars, LocalNotifications notifications, LORVARELAnalytics analytics
-    ) {
-      this.model = model;
-      this.hasLockedCars = hasLockedCars;
-      this.notifications = notifications;
-      this.analytics = analytics;
-    }
+    ) { }
   }
 }
 

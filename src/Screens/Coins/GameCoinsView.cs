@@ -45,13 +45,10 @@ namespace Assets.Code.Screens.Lottery {
     [SerializeField, NotNull] GameObject available;
 
     public class Init {
-      public readonly IRxVal<bool> isAvailable;
-
       /** Available when the coins reach the box price or a free box is there. */
-      public Init(BuyBoxButton backing, IRxVal<int> coins, int boxPrice, IRxVal<int> freeBoxes) {
-        isAvailable = coins.zip(freeBoxes).map(t => t._1 >= boxPrice || t._2 > 0);
-        isAvailable.subscribeWhileAlive(backing.gameObject, backing.available.SetActive);
-      }
+      public Init(BuyBoxButton backing, IRxVal<int> coins, int boxPrice, IRxVal<int> freeBoxes) =>
+        coins.zip(freeBoxes).map(t => t._1 >= boxPrice || t._2 > 0)
+          .subscribeWhileAlive(backing.gameObject, backing.available.SetActive);
     }
   }
 }
