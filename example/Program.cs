@@ -12,30 +12,50 @@ using Assets.Code.Screens;
 using Assets.Code.Screens.Coins;
 using Assets.Code.Screens.Lottery;
 using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Utilities;
 using UnityEngine;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Example {
   public static class MainScene {
-    public const string coloringBookScene = "Assets/Scenes/ColoringBook.unity";
+    public const string coloringBookScene = "Assets/Scenes/ColoringBook.unity", coloringScene = "Assets/Scenes/Coloring.unity",
+      balloonScene = "Assets/Scenes/BalloonPopping.unity";
 
     /** The main scene's objects, with their serialized fields set as the editor would. */
     public static (MainFKRs main, ScreensBinding screens, Transform buttons) build(params WorldBinding[] moreWorlds) {
       var car = StandIn.prefab<CarBinding>("car");
       var world = StandIn.prefab<WorldBinding>("forest");
-      StandIn.set(StandIn.set(StandIn.set(world, "_prefix", "forest"), "_cars", new[] { car }), "_unlockedCarCount", 1);
+      StandIn.set(world, "_prefix", "forest", "_cars", new[] { car }, "_unlockedCarCount", 1);
 
+      var picture = StandIn.prefab<Colorable>("picture");
+      StandIn.set(picture, "renderers", new[] {
+        StandIn.set(new ColoringScreenBinding.UnityEitherRenderers(), "isRight", true, "right", picture.gameObject.AddComponent<Image>())
+      });
+      var red = StandIn.set(StandIn.prefab<ClickableColor>("red"), "_color", Color.red);
+      var coloring = StandIn.set(StandIn.prefab<ColoringScreenBinding>(), "colors", new[] { red }, "regions", new[] {
+        StandIn.set(new ColoringScreenBinding.Region(), "_colorable", picture, "_button", picture.gameObject.AddComponent<UIClickForwarder>())
+      });
       var coloringBook = StandIn.prefab<ColoringBookBinding>();
-      StandIn.registerScene(coloringBookScene, () => Object.Instantiate(coloringBook));
-      var menu = StandIn.prefab<MiniGamesScreen>("mini games");
-      StandIn.set(menu, "coloringBookScene", StandIn.set(new ColoringBookSceneRef(), "_scenePath", coloringBookScene));
-      var miniGames = ScriptableObject.CreateInstance<MiniGamesData>();
-      StandIn.set(StandIn.set(miniGames, "_screenPrefab", menu), "_buttonPrefab", StandIn.prefab<UIClickForwarder>("mini games button"));
+      var page = StandIn.prefab<UIClickForwarder>("page");
+      foreach (var (child, parent) in new (Component, Component)[] { (red, coloring), (picture, coloring), (page, coloringBook) })
+        child.transform.SetParent(parent.transform);
+      StandIn.set(coloringBook, "_colorableImages", new[] { StandIn.set(new ColoringBookBinding.ClickableColoringScreenRef(),
+        "_button", page, "_sceneRef", StandIn.set(new ColoringScreenRef(), "_scenePath", coloringScene)) });
+      var balloons = StandIn.set(StandIn.prefab<BalloonPoppingScreenBinding>(),
+        "_balloonPrefabs", new[] { StandIn.prefab<Balloon>() }, "amountOfBalloons", new URange(3, 3), "spawnBalloonEverySeconds", 1f);
+      foreach (var (path, scene) in new (string, Component)[] { (coloringBookScene, coloringBook), (coloringScene, coloring), (balloonScene, balloons) })
+        StandIn.registerScene(path, () => Object.Instantiate(scene));
+      var menu = StandIn.set(StandIn.prefab<MiniGamesScreen>("mini games"),
+        "coloringBookScene", StandIn.set(new ColoringBookSceneRef(), "_scenePath", coloringBookScene),
+        "balloonPoppingScene", StandIn.set(new BalloonPopingGameSceneRef(), "_scenePath", balloonScene));
+      var miniGames = StandIn.set(ScriptableObject.CreateInstance<MiniGamesData>(),
+        "_screenPrefab", menu, "_buttonPrefab", StandIn.prefab<UIClickForwarder>("mini games button"));
 
       var gameData = ScriptableObject.CreateInstance<DataForGameTypeFKR>();
       StandIn.set(gameData, "_worlds", moreWorlds.Prepend(world).ToArray());
-      StandIn.set(StandIn.set(gameData.miniGames, "_isSome", true), "_value", miniGames);
+      StandIn.set(gameData.miniGames, "_isSome", true, "_value", miniGames);
       foreach (var (field, prefab) in new (string, Component)[] {
         ("_gameCoinsView", StandIn.prefab<GameCoinsView>("coins")),
         ("_buyCoinsScreen", StandIn.prefab<BuyCoinsScreen>()),

@@ -27,16 +27,12 @@ public class MiniGamesTests {
   static void click(UnityEngine.EventSystems.IPointerClickHandler c) => c.OnPointerClick(new());
   static Ev[] ev(N n) => new Ev[] { n };
   IUsableScreen changed => ((ScreenEventChangeToScreen) last).screen;
-  static T with<T>(T t, params object[] kv) {
-    for (var i = 0; i < kv.Length; i += 2) set(t, (string) kv[i], kv[i + 1]);
-    return t;
-  }
 
   IUsableScreen open(string game, Component prefab, RuntimeSceneRef scene) {
     registerScene(game, () => Object.Instantiate(prefab));
     var button = go<Fwd>();
-    new MiniGamesScreen.Init(Object.Instantiate(with(prefab<MiniGamesScreen>(), game + "Button", button,
-      game + "Scene", with(scene, "_scenePath", game))), stream,
+    new MiniGamesScreen.Init(Object.Instantiate(set(prefab<MiniGamesScreen>(), game + "Button", button,
+      game + "Scene", set(scene, "_scenePath", game))), stream,
       new(prefab<LoadingCoverBinding>(), null), ImmutableList.Create(prefab<CarBinding>()).toNonEmpty().get);
     click(button);
     return changed;
@@ -45,8 +41,8 @@ public class MiniGamesTests {
   [Fact]
   public void balloonGame() {
     var (pop, end, restart, killer, car) = (new N(), new N(), go<Fwd>(), go<Collider2D>(), prefab<Car>());
-    var screen = open("balloonPopping", with(prefab<BalloonPoppingScreenBinding>(),
-      "_balloonPrefabs", new[] { with(prefab<Balloon>(), "eventsWhenPopped", ev(pop)) },
+    var screen = open("balloonPopping", set(prefab<BalloonPoppingScreenBinding>(),
+      "_balloonPrefabs", new[] { set(prefab<Balloon>(), "eventsWhenPopped", ev(pop)) },
       "amountOfBalloons", new URange(3, 3), "spawnWidth", 2f, "spawnHeight", 5f, "spawnBalloonEverySeconds", 1f,
       "onLastBalloonLaunched", ev(end), "carDestructionColliders", new[] { killer },
       "restartButton", restart, "carPrefab", car), new BalloonPopingGameSceneRef());
@@ -78,12 +74,12 @@ public class MiniGamesTests {
   [Fact]
   public void coloringBook() {
     var (image, red, region, renderer, graphic) = (go<Fwd>(), go<Fwd>(), go<Fwd>(), go<Renderer>(), go<UnityEngine.UI.Image>());
-    registerScene("T/C", () => Object.Instantiate(with(prefab<ColoringScreenBinding>(),
-      "colors", new[] { with(prefab<ClickableColor>(), "_color", Color.red, "forwarder", red) },
-      "regions", new[] { with(new ColoringScreenBinding.Region(), "_button", region, "_colorable", with(prefab<Colorable>(),
-        "renderers", new[] { with(new E(), "left", renderer), with(new E(), "isRight", true, "right", graphic) })) })));
-    var book = open("coloringBook", with(prefab<ColoringBookBinding>(), "_colorableImages", new[] {
-      with(new ColoringBookBinding.ClickableColoringScreenRef(), "_button", image, "_sceneRef", with(new ColoringScreenRef(), "_scenePath", "T/C"))
+    registerScene("T/C", () => Object.Instantiate(set(prefab<ColoringScreenBinding>(),
+      "colors", new[] { set(prefab<ClickableColor>(), "_color", Color.red, "forwarder", red) },
+      "regions", new[] { set(new ColoringScreenBinding.Region(), "_button", region, "_colorable", set(prefab<Colorable>(),
+        "renderers", new[] { set(new E(), "left", renderer), set(new E(), "isRight", true, "right", graphic) })) })));
+    var book = open("coloringBook", set(prefab<ColoringBookBinding>(), "_colorableImages", new[] {
+      set(new ColoringBookBinding.ClickableColoringScreenRef(), "_button", image, "_sceneRef", set(new ColoringScreenRef(), "_scenePath", "T/C"))
     }), new ColoringBookSceneRef());
     click(image);
     click(image);
@@ -102,8 +98,8 @@ public class MiniGamesTests {
     var pair = new HoleAndShape(null, hole);
     Assert.Equal((true, false), (pair.isNear(new(1.3f, .9f), .5f), pair.isNear(new(1, 1.5f), .5f)));
     N a = new(), b = new();
-    with(hole, "_onShapeMatchedIntoSlot", ev(a), "_onShapeMismatchedIntoSlot", ev(b)).onShapeMismatchedIntoSlot();
-    with(go<MemoryCard>(), "_onMatch", ev(b), "_onMismatch", ev(a)).onMatch();
+    set(hole, "_onShapeMatchedIntoSlot", ev(a), "_onShapeMismatchedIntoSlot", ev(b)).onShapeMismatchedIntoSlot();
+    set(go<MemoryCard>(), "_onMatch", ev(b), "_onMismatch", ev(a)).onMatch();
     Assert.Equal((0, 2), (a.n, b.n));
   }
 }

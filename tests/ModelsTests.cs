@@ -16,16 +16,12 @@ using com.beltelor.LORVARELLib.Utilities;
 using UnityEngine;
 using Xunit;
 using static Xunit.Assert;
+using static UnityEngine.StandIn;
 using WB = Assets.Code.Models.WorldBinding;
 
 namespace Game.Tests;
 
 public class ModelsTests {
-  static T set<T>(T o, params object[] kv) {
-    for (var i = 0; i < kv.Length; i += 2) StandIn.set(o, (string) kv[i], kv[i + 1]);
-    return o;
-  }
-
   static string id() => $"{Guid.NewGuid()}";
   static WorldCarType A = new(), B = new();
   static WB world(CarBinding[] cars, WorldCarType t, params object[] kv) => set(set(StandIn.prefab<WB>(),

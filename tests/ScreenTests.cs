@@ -146,11 +146,14 @@ namespace Game.Tests {
 
     [Fact]
     public void incentivizedFollowsAds() {
-      var ads = RxRef.a(Option<LORVARELAds>.None);
-      var has = IncentivizedScreenHelper.hasIncentivized(ads);
-      Assert.False(has.value);
-      ads.value = F.some(new LORVARELAds());
-      Assert.Equal(ads.value.get.rewardedAdAvailable.value, has.value);
+      var ads = new LORVARELAds();
+      var rx = RxRef.a(Option<LORVARELAds>.None);
+      var seen = new System.Collections.Generic.List<bool>();
+      IncentivizedScreenHelper.hasIncentivized(rx).subscribe(seen.Add);
+      rx.value = F.some(ads);
+      ads.setRewardedAdAvailable(true);
+      ads.setRewardedAdAvailable(false);
+      Assert.Equal(new[] { false, true, false }, seen);
     }
 
     [Fact]

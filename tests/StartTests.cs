@@ -13,6 +13,7 @@ using com.beltelor.LORVARELLib.Utilities;
 using Example;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UTNotifications;
 using Xunit;
 
@@ -27,7 +28,7 @@ namespace Game.Tests {
     }
 
     static WorldBinding world(string prefix, float unlockDelayHours) =>
-      StandIn.set(StandIn.set(StandIn.prefab<WorldBinding>(), "_prefix", prefix), "_unlockDelayHours", unlockDelayHours);
+      StandIn.set(StandIn.prefab<WorldBinding>(), "_prefix", prefix, "_unlockDelayHours", unlockDelayHours);
 
     static bool shown<T>(Component root) where T : Component =>
       root.GetComponentsInChildren<T>(true).Any(c => c.gameObject.activeSelf);
@@ -65,16 +66,34 @@ namespace Game.Tests {
       }
       Assert.True(shown<StartScreen>(screens) && !shown<AboutScreen>(screens) && !shown<SettingsScreen>(screens));
 
-      click(buttons, "mini games button");
-      var menu = screens.GetComponentsInChildren<MiniGamesScreen>(true)[0];
-      Assert.True(menu.gameObject.activeSelf);
-      click(menu, "coloringBookButton");
-      Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByPath(MainScene.coloringBookScene)
-        .GetRootGameObjects().Single(go => go.GetComponent<ColoringBookBinding>()).activeSelf);
-      Assert.False(menu.gameObject.activeSelf);
-
       click(screens.GetComponentsInChildren<SubscriptionBinding>().Single(), "authorizeButton");
       Assert.True(shown<ParentalGateScreen>(screens));
+    }
+
+    static GameObject scene(string path) => SceneManager.GetSceneByPath(path).GetRootGameObjects().Single();
+
+    [Fact]
+    public void miniGamesFromTheMenu() {
+      var (screens, buttons) = start();
+      click(buttons, "mini games button");
+      var menu = screens.GetComponentsInChildren<MiniGamesScreen>(true)[0];
+      click(menu, "balloonPoppingButton");
+      Assert.False(menu.gameObject.activeSelf);
+      StandIn.run(3);
+      var balloons = scene(MainScene.balloonScene).GetComponentsInChildren<Balloon>();
+      balloons[1].OnPointerClick(new PointerEventData());
+      Assert.Equal((3, true), (balloons.Length, balloons[1].popped.isCompleted));
+      StandIn.press(KeyCode.Escape);
+      StandIn.frame();
+      Assert.True(menu.gameObject.activeSelf);
+
+      click(menu, "coloringBookButton");
+      click(scene(MainScene.coloringBookScene).transform, "page");
+      var coloring = scene(MainScene.coloringScene);
+      Assert.False(scene(MainScene.coloringBookScene).activeSelf);
+      click(coloring.GetComponentsInChildren<ClickableColor>()[0], "forwarder");
+      click(coloring.transform, "picture");
+      Assert.Equal(Color.red, coloring.GetComponentsInChildren<UnityEngine.UI.Image>().Single().color);
     }
 
     [Fact]

@@ -29,7 +29,7 @@ public class UITests {
 
   SubscriptionBinding.Init banner(float seconds) {
     b = Object.Instantiate(StandIn.prefab<SubscriptionBinding>());
-    StandIn.set(StandIn.set(StandIn.set(b, "minimalYPos", 50f), "topVisibleYPos", 100f), "icons",
+    StandIn.set(b, "minimalYPos", 50f, "topVisibleYPos", 100f, "icons",
       new[] { StandIn.prefab<SubscriptionWindowIconBinding>(), StandIn.prefab<SubscriptionWindowIconBinding>() });
     foreach (var s in new[] { "keyMove", "rollDown" }) StandIn.set(b, s, StandIn.set(new SoundInfo(), "_clip", new AudioClip()));
     var x = new X(new X.Shared(new Url("file://" + System.AppContext.BaseDirectory + "../../../data")),
@@ -94,8 +94,7 @@ public class UITests {
     btn.transform.position = new Vector3(5, 0);
     var (down, m) = (new GameObject(), new GameObject());
     CodeEvent[] off(GameObject go) => new CodeEvent[] { StandIn.set(new SetActiveCodeEvent(), "target", go) };
-    StandIn.set(StandIn.set(StandIn.set(StandIn.set(btn, "onDownCodeEvents", off(down)), "onDisableCodeEvents", off(m)),
-      "disableOnClick", true), "turnOnButtonOnEnable", true);
+    StandIn.set(btn, "onDownCodeEvents", off(down), "onDisableCodeEvents", off(m), "disableOnClick", true, "turnOnButtonOnEnable", true);
     StandIn.frame();
     var fw = ui.transform.GetChild(1).GetComponent<UIDownUpForwarder>();
     Assert.Equal(new Vector2(625, -300), ((RectTransform) fw.transform).anchoredPosition);
@@ -107,5 +106,8 @@ public class UITests {
     Assert.True(fw.gameObject.activeSelf);
     fw.OnPointerDown(null);
     Assert.False(down.activeSelf);
+    m.SetActive(btn.enabled = true);
+    btn.gameObject.SetActive(false);
+    Assert.False(fw.gameObject.activeSelf || m.activeSelf);
   }
 }

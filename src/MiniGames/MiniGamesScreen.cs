@@ -19,15 +19,11 @@ namespace Assets.Code.MiniGames {
     [SerializeField, NotNull] BalloonPopingGameSceneRef balloonPoppingScene;
     [SerializeField, NotNull] ColoringBookSceneRef coloringBookScene;
 
-    public class Init : DefaultScreen, IUsableScreen {
-      readonly MiniGamesScreen backing;
-
+    public class Init : ScreenInit<MiniGamesScreen> {
       public Init(
         MiniGamesScreen backing, IObserver<ScreenEvent> eventStream, LoadingCoverBinding.Init loading,
         NonEmpty<ImmutableList<CarBinding>> cars
-      ) : base(ScreensEnum.MiniGames) {
-        this.backing = backing;
-
+      ) : base(backing, ScreensEnum.MiniGames) {
         void open<A>(
           UIClickForwarder button, RuntimeSceneRefWithComponent<A> sceneRef, Fn<A, IUsableScreen> screen
         ) where A : Component => button.onClick.subscribeWhileAlive(backing.gameObject, _ => {
@@ -48,8 +44,6 @@ namespace Assets.Code.MiniGames {
           b => new ColoringBookBinding.Init(b, eventStream, backing.coloringBookScene)
         );
       }
-
-      public override GameObject gameObject => backing.gameObject;
     }
   }
 }

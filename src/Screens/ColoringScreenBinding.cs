@@ -27,12 +27,10 @@ namespace Assets.Code.Screens {
       public UIClickForwarder button => _button;
     }
 
-    public class Init : DefaultScreen, IUsableScreen {
-      readonly ColoringScreenBinding backing;
+    public class Init : ScreenInit<ColoringScreenBinding> {
       public override Option<IScreenAssociatedScene> associatedScene { get; }
 
-      public Init(ColoringScreenBinding backing, RuntimeSceneRef sceneRef) : base(ScreensEnum.MiniGameColoring) {
-        this.backing = backing;
+      public Init(ColoringScreenBinding backing, RuntimeSceneRef sceneRef) : base(backing, ScreensEnum.MiniGameColoring) {
         associatedScene = new ScreenAssociatedScene(sceneRef).some<IScreenAssociatedScene>();
 
         var lastColor = Option<Color>.None;
@@ -45,8 +43,6 @@ namespace Assets.Code.Screens {
       }
 
       public override bool useBackground => false;
-
-      public override GameObject gameObject => backing.gameObject;
     }
   }
 

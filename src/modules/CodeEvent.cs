@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace Assets.modules.code_events.Events {

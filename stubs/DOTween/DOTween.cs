@@ -8,12 +8,11 @@ using V4 = System.Numerics.Vector4;
 namespace DG.Tweening {
   public delegate void TweenCallback();
 
-  public enum Ease { Unset, Linear, InQuad, OutQuad }
+  public enum Ease { Unset }
 
   public abstract class Tween {
     internal float duration, pos;
     internal bool playing = true, backwards, autoKill = true, killed, started, nested;
-    internal Ease ease;
     internal TweenCallback onComplete;
 
     protected Tween() => StandIn.everyFrame.Add(() => {
@@ -49,7 +48,6 @@ namespace DG.Tweening {
     }
 
     public void Kill(bool complete = false) {
-      if (complete && !killed) { goTo(duration); onComplete?.Invoke(); }
       killed = true;
       playing = false;
     }
@@ -78,7 +76,7 @@ namespace DG.Tweening {
     internal override void render(float p) {
       if (!fromSet) { from = get(); fromSet = true; }
       var k = duration > 0 ? p / duration : 1;
-      set(V4.Lerp(from, to, ease == Ease.Linear ? k : ease == Ease.InQuad ? k * k : k * (2 - k)));
+      set(V4.Lerp(from, to, k * (2 - k))); // DOTween's default ease, OutQuad
     }
   }
 
@@ -117,7 +115,7 @@ namespace DG.Tweening {
   public static class TweenSettingsExtensions {
     public static T SetAutoKill<T>(this T t, bool autoKill) where T : Tween { t.autoKill = autoKill; return t; }
     public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
-    public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
+    public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
     public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => t;
     public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
   }

@@ -25,9 +25,11 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
   /** Offers nothing. */
   public class Offerwall { }
 
-  /** No ad is ever available. */
+  /** No rewarded ad is available unless the host says so. */
   public partial class LORVARELAds {
-    public IRxVal<bool> rewardedAdAvailable { get; } = RxVal.cached(false);
+    readonly IRxRef<bool> _rewardedAdAvailable = RxRef.a(false);
+    public IRxVal<bool> rewardedAdAvailable => _rewardedAdAvailable;
+    public void setRewardedAdAvailable(bool available) => _rewardedAdAvailable.value = available;
   }
 }
 

@@ -43,12 +43,6 @@ namespace com.beltelor.LORVARELLib.Concurrent {
       return future;
     }
 
-    public Future<B> flatMap<B>(Fn<A, Future<B>> f) {
-      var future = Future<B>.async(out var p);
-      onComplete(a => f(a).onComplete(p.complete));
-      return future;
-    }
-
     public override string ToString() => $"Future({value})";
   }
 
@@ -74,9 +68,6 @@ namespace com.beltelor.LORVARELLib.Concurrent {
       future.onComplete(a => rx.value = F.some(a));
       return rx;
     }
-
-    public static IRxVal<A> toRxVal<A>(this Future<A> future, A whileNotCompleted) =>
-      future.toRxVal().map(opt => opt.getOrElse(whileNotCompleted));
 
     public static IRxVal<A> toRxVal<A>(this Future<IRxVal<A>> future, A whileNotCompleted) =>
       future.toRxVal().flatMap(opt => opt.getOrElse(RxVal.cached(whileNotCompleted)));

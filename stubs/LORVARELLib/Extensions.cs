@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 
 namespace com.beltelor.LORVARELLib.Extensions {

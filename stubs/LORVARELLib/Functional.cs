@@ -33,7 +33,6 @@ namespace com.beltelor.LORVARELLib.Functional {
     public A getOrElse(A orElse) => isSome ? value : orElse;
     public B fold<B>(B ifNone, Fn<A, B> ifSome) => isSome ? ifSome(value) : ifNone;
     public Option<B> map<B>(Fn<A, B> f) => isSome ? new Option<B>(f(value)) : Option<B>.None;
-    public Option<B> flatMap<B>(Fn<A, Option<B>> f) => isSome ? f(value) : Option<B>.None;
     public IEnumerator<A> GetEnumerator() { if (isSome) yield return value; }
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 

@@ -15,7 +15,7 @@ namespace com.beltelor.LORVARELLib.Reactive {
 
   public class Subscription : IDisposable {
     readonly Action onDispose;
-    public bool isSubscribed { get; private set; } = true;
+    bool isSubscribed = true;
     public Subscription(Action onDispose) { this.onDispose = onDispose; }
 
     public void Dispose() {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Functional;
@@ -50,14 +49,12 @@ namespace com.beltelor.LORVARELLib.Net {
     public void Dispose() => dispose(value);
   }
 
-  /** Reads the bytes of a file: url or fetches an http(s) one; completes on the frame loop. */
+  /** Reads the bytes of a file: url; completes on the frame loop, a failed read as a Left. */
   public class ImageDownloader {
     public static readonly ImageDownloader instance = new ImageDownloader();
-    static readonly HttpClient http = new HttpClient();
 
     public Future<Either<string, Disposable<Texture2D>>> loadImage(Url url, bool neverCache = false) {
-      var uri = new Uri(url.url);
-      var task = uri.IsFile ? File.ReadAllBytesAsync(uri.LocalPath) : http.GetByteArrayAsync(uri);
+      var task = System.Threading.Tasks.Task.Run(() => File.ReadAllBytes(new Uri(url.url).LocalPath));
       var future = Future.async<Either<string, Disposable<Texture2D>>>(out var promise);
       ASync.EveryFrame(() => {
         if (!task.IsCompleted) return true;

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine {
   public partial class Object {
@@ -65,8 +64,9 @@ namespace UnityEngine {
     public void SetActive(bool value) {
       if (active == value) return;
       var parentActive = transform.parent == null || transform.parent.gameObject.activeInHierarchy;
+      if (parentActive && !value) notifyActive(false);
       active = value;
-      if (parentActive) notifyActive(value);
+      if (parentActive && value) notifyActive(true);
     }
 
     /** Runs Awake/OnEnable or OnDisable on this subtree, which just became active or inactive. */

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (not rebuilt): scenes are not written; the host registers what a path builds.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
   public static partial class StandIn {
@@ -46,9 +45,10 @@ namespace UnityEngine {
       for (var t = 0f; t < seconds - 1e-4f; t += step) frame(step);
     }
 
-    /** Sets a field (serialized or not) by name, as Unity's deserializer does. */
-    public static T set<T>(T target, string field, object value) {
-      findField(target.GetType(), field).SetValue(target, value);
+    /** Sets fields (serialized or not) by name, as Unity's deserializer does: name, value, name, value... */
+    public static T set<T>(T target, params object[] fieldsAndValues) {
+      for (var i = 0; i < fieldsAndValues.Length; i += 2)
+        findField(target.GetType(), (string) fieldsAndValues[i]).SetValue(target, fieldsAndValues[i + 1]);
       return target;
     }
 
@@ -211,7 +211,7 @@ namespace UnityEngine {
     public static float deltaTime { get; internal set; }
   }
 
-  public enum KeyCode { None, Escape, Space, Return, JoystickButton1, JoystickButton3 }
+  public enum KeyCode { None, Escape, JoystickButton1, JoystickButton3 }
 
   public static partial class Input {
     public static bool GetKeyDown(KeyCode key) => StandIn.pressed.Contains(key);

@@ -3,11 +3,8 @@ using System;
 
 namespace UnityEngine {
   public struct Rect {
-    public Vector2 position, size;
-    public Rect(float x, float y, float width, float height) {
-      position = new Vector2(x, y);
-      size = new Vector2(width, height);
-    }
+    public Vector2 size;
+    public Rect(float x, float y, float width, float height) => size = new Vector2(width, height);
   }
 
   public partial class RectTransform {
