@@ -27,7 +27,12 @@ namespace Example {
     public static (MainFKRs main, ScreensBinding screens, Transform buttons) build(params WorldBinding[] moreWorlds) {
       var car = StandIn.prefab<CarBinding>("car");
       var world = StandIn.prefab<WorldBinding>("forest");
-      StandIn.set(world, "_prefix", "forest", "_cars", new[] { car }, "_unlockedCarCount", 1);
+      StandIn.set(world, "_prefix", "forest", "_cars", new[] { car }, "_unlockedCarCount", 1, "_numberOfLevels", 2);
+      StandIn.set(world.levelSelectScreenPrefab, "levelButton", StandIn.prefab<UIClickForwarder>("level button"));
+      var inLevel = StandIn.prefab<Assets.Code.UI.WorldUIButton>("button in level");
+      StandIn.registerScene("forest1", () => Object.Instantiate(inLevel));
+      StandIn.registerScene("forest2", () => new GameObject("level 2"));
+      var locked = StandIn.set(StandIn.prefab<WorldBinding>("desert"), "_prefix", "desert");
 
       var picture = StandIn.prefab<Colorable>("picture");
       StandIn.set(picture, "renderers", new[] {
@@ -54,7 +59,7 @@ namespace Example {
         "_screenPrefab", menu, "_buttonPrefab", StandIn.prefab<UIClickForwarder>("mini games button"));
 
       var gameData = ScriptableObject.CreateInstance<DataForGameTypeFKR>();
-      StandIn.set(gameData, "_worlds", moreWorlds.Prepend(world).ToArray());
+      StandIn.set(gameData, "_worlds", moreWorlds.Prepend(locked).Prepend(world).ToArray());
       StandIn.set(gameData.miniGames, "_isSome", true, "_value", miniGames);
       foreach (var (field, prefab) in new (string, Component)[] {
         ("_gameCoinsView", StandIn.prefab<GameCoinsView>("coins")),
@@ -65,7 +70,9 @@ namespace Example {
         ("_lotteryScreen", StandIn.prefab<LotteryScreen>())
       }) StandIn.set(gameData.currencyModule, field, prefab);
 
-      var screens = Object.Instantiate(StandIn.prefab<ScreensBinding>("screens"));
+      var screensPrefab = StandIn.prefab<ScreensBinding>("screens");
+      StandIn.set(screensPrefab.GetComponentsInChildren<WorldSelectScreen>()[0], "worldButton", StandIn.prefab<UIClickForwarder>("world button"));
+      var screens = Object.Instantiate(screensPrefab);
       screens.GetComponentsInChildren<AboutScreen>()[0].gameObject.SetActive(false);
       screens.GetComponentsInChildren<Assets.Code.UI.SubscriptionBinding>()[0].gameObject.SetActive(false);
       var buttons = new GameObject("buttons").transform;

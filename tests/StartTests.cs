@@ -7,7 +7,10 @@ using Assets.Code.MiniGames;
 using Assets.Code.Models;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Coins;
+using Assets.Code.Screens.PlayUI;
+using Assets.Code.Screens.Unlock;
 using Assets.Code.UI;
+using Assets.modules.code_events.Events;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Utilities;
 using Example;
@@ -33,8 +36,16 @@ namespace Game.Tests {
     static bool shown<T>(Component root) where T : Component =>
       root.GetComponentsInChildren<T>(true).Any(c => c.gameObject.activeSelf);
 
-    static void click(Component root, string name) =>
-      root.GetComponentsInChildren<UIClickForwarder>(true).First(f => f.name == name).OnPointerClick(new PointerEventData());
+    static void click(Component root, string name, int index = 0) =>
+      root.GetComponentsInChildren<UIClickForwarder>(true).Where(f => f.name == name).ElementAt(index).OnPointerClick(new PointerEventData());
+
+    static T screen<T>(Component screens) where T : Component => screens.GetComponentsInChildren<T>(true)[0];
+
+    /** Start → play → world select → a world's button. */
+    static void chooseWorld(ScreensBinding screens, int world) {
+      click(screen<StartScreen>(screens), "play");
+      click(screen<WorldSelectScreen>(screens), "world button", world);
+    }
 
     [Fact]
     public void startShowsStartScreenCoinsAndBanner() {
@@ -71,6 +82,52 @@ namespace Game.Tests {
     }
 
     static GameObject scene(string path) => SceneManager.GetSceneByPath(path).GetRootGameObjects().Single();
+
+    static LevelSelectScreen playForest1(ScreensBinding screens) {
+      chooseWorld(screens, 0);
+      var levels = screen<LevelSelectScreen>(screens);
+      click(levels, "level button", 1);
+      Assert.True(levels.gameObject.activeSelf);
+      click(levels, "level button");
+      return levels;
+    }
+
+    [Fact]
+    public void playALevel() {
+      var (screens, _) = start();
+      var plays = PlayerPrefs.GetInt("times|forest1");
+      var levels = playForest1(screens);
+      Assert.True(shown<PlayScreen>(screens) && !levels.gameObject.activeSelf && scene("forest1"));
+      Assert.Equal(plays + 1, PlayerPrefs.GetInt("times|forest1"));
+      StandIn.press(KeyCode.Escape);
+      StandIn.frame();
+      Assert.True(levels.gameObject.activeSelf && !shown<PlayScreen>(screens));
+      Assert.Empty(SceneManager.GetSceneByPath("forest1").GetRootGameObjects());
+    }
+
+    [Fact]
+    public void worldButtonInALevel() {
+      var (screens, _) = start();
+      playForest1(screens);
+      var hit = new GameObject();
+      StandIn.set(scene("forest1").GetComponent<WorldUIButton>(),
+        "onDownCodeEvents", new CodeEvent[] { StandIn.set(new SetActiveCodeEvent(), "target", hit) });
+      StandIn.run(1);
+      Assert.True(shown<UIDownUpForwarder>(screen<StandardPlayUI>(screens)));
+      StandIn.press(KeyCode.JoystickButton3);
+      StandIn.frame();
+      Assert.False(hit.activeSelf || shown<SubscriptionBinding>(screens));
+    }
+
+    [Fact]
+    public void chooseAnotherWorld() {
+      var (screens, _) = start();
+      var forestScreens = new Component[] { screen<LevelSelectScreen>(screens), screen<CarSelectScreenBase>(screens) };
+      chooseWorld(screens, 1);
+      Assert.True(shown<WorldUnlockScreen>(screens) && forestScreens.All(s => !s));
+      Assert.Equal(2, screen<WorldSelectScreen>(screens).GetComponentsInChildren<UIClickForwarder>(true).Count(f => f.name == "world button"));
+      Assert.Single(screens.GetComponentsInChildren<LevelSelectScreen>(true));
+    }
 
     [Fact]
     public void miniGamesFromTheMenu() {

@@ -17,7 +17,7 @@ namespace Assets.Code.Init {
       var main = screensPart.args.main;
       var displayState = RxRef.a(Minimal);
       screensPart.screenController.active.subscribe(s =>
-        displayState.value = s == args.screens.start ? TopBarVisible : Minimal
+        displayState.value = s == args.screens.start ? TopBarVisible : s == args.screens.play ? Closed : Minimal
       );
       var subscribed = main.iapStates.isPurchased(args.iaps.subscription);
       subscribed.subscribe(args.setSubscriptionActive);

@@ -20,6 +20,7 @@ using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Assets.Code.Init {
   public class ScreensInitPartArgs {
@@ -78,11 +79,42 @@ namespace Assets.Code.Init {
 
       var settingsScreen = new UsableForwardedScreen<SettingsScreen.Init>(screens.settings);
       screens.start.settingsButton.onClick.subscribe(_ => events.push(new ScreenEventChangeToScreen(settingsScreen)));
+      screens.start.playButton.onClick.subscribe(_ => events.push(new ScreenEventChangeToScreen(screens.worldSelect)));
+      screens.worldSelect.worldClicked.subscribe(world => {
+        args.selectedWorld.value = world;
+        events.push(new ScreenEventChangeToScreen(world.isUnlocked ? screens.levelSelect.value : screens.worldUnlock));
+      });
+
+      var levelScenes = new List<string>();
+      void load(string scene, Vector2 offset) {
+        SceneManager.LoadScene(scene, LoadSceneMode.Additive);
+        levelScenes.Add(scene);
+        foreach (var root in SceneManager.GetSceneAt(SceneManager.sceneCount - 1).GetRootGameObjects())
+          root.transform.position += offset;
+      }
+      screenController.active.subscribe(s => {
+        if (s == screens.play) return;
+        foreach (var scene in levelScenes) SceneManager.UnloadSceneAsync(scene);
+        levelScenes.Clear();
+      });
+
       events.subscribe(e => {
         switch (e) {
           case ScreenEventBackClicked _: screenController.userClickedBack(); break;
           case ScreenEventChangeToScreen change: screenController.goToNextScreen(change.screen); break;
           case ScreenEventAboutButtonClick _: screenController.goToNextScreen(screens.about); break;
+          case ScreenEventPlayLevel play:
+            play.world.levelStarted(play.level);
+            main.loadingCover.startedLoading(false);
+            var level = play.world.getLevelLoadData(play.level);
+            foreach (var blocks in level.rightValue) {
+              load(blocks.worldDataScenePath, default);
+              foreach (var block in blocks.levelData) load(block.scenePath, block.offset);
+            }
+            if (level.isLeft) load(level.__unsafeGetLeft.name, default);
+            screenController.goToNextScreen(screens.play);
+            main.loadingCover.finishedLoading();
+            break;
         }
       });
     }

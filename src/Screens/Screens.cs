@@ -41,19 +41,26 @@ namespace Assets.Code.Screens {
   }
 
   public class StartScreen : ScreenBehaviour {
-    [SerializeField, NotNull] UIClickForwarder settings;
+    [SerializeField, NotNull] UIClickForwarder settings, play;
 
     public class Init : ScreenInit<StartScreen> {
       public UIClickForwarder settingsButton => backing.settings;
+      public UIClickForwarder playButton => backing.play;
       public Init(StartScreen backing) : base(backing, ScreensEnum.Start) { }
     }
   }
 
   public class WorldSelectScreen : ScreenBehaviour {
+    [SerializeField, NotNull] UIClickForwarder worldButton;
+
     public class Init : ScreenInit<WorldSelectScreen> {
+      /** A button for each world: the world of the clicked one. */
+      public readonly IObservable<WorldModel> worldClicked;
+
       public Init(
         WorldSelectScreen backing, ImmutableArray<WorldModel> worlds, Camera canvasCamera, IRxVal<ScreenPosition> mouse
-      ) : base(backing, ScreensEnum.WorldSelect) { }
+      ) : base(backing, ScreensEnum.WorldSelect) =>
+        worldClicked = worlds.Select(w => backing.worldButton.clone(parent: backing.transform).onClick.map(_ => w)).joinAll();
     }
   }
 
@@ -91,9 +98,20 @@ namespace Assets.Code.Screens {
   }
 
   public class LevelSelectScreen : ScreenBehaviour {
+    [SerializeField, NotNull] UIClickForwarder levelButton;
+
+    /** A button for each level of the world, enabled where the level can be played; a click plays it. */
     public Init createScreen(
       IObserver<ScreenEvent> eventStream, WorldModel world, Camera canvasCamera, IRxVal<ScreenPosition> mouse
-    ) => new Init(this);
+    ) {
+      for (var i = 0; i < world.binding.numberOfLevels; i++) {
+        var level = new LevelId(i);
+        var button = levelButton.clone(parent: transform);
+        button.enabled = world.canPlayLevel(level);
+        button.onClick.subscribe(_ => eventStream.push(new ScreenEventPlayLevel(world, level)));
+      }
+      return new Init(this);
+    }
 
     public class Init : ScreenInit<LevelSelectScreen> {
       public Init(LevelSelectScreen backing) : base(backing, ScreensEnum.LevelSelect) { }

@@ -6,11 +6,11 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 namespace com.beltelor.LORVARELLib.Components {
-  /** Forwards the clicks that Unity's event system delivers to this object. */
+  /** Forwards the clicks that Unity's event system delivers to this object: none while it is disabled. */
   public class UIClickForwarder : MonoBehaviour, IPointerClickHandler {
     readonly Subject<Unit> _onClick = new Subject<Unit>();
     public Reactive.IObservable<Unit> onClick => _onClick;
-    public void OnPointerClick(PointerEventData eventData) => _onClick.push(F.unit);
+    public void OnPointerClick(PointerEventData eventData) { if (enabled) _onClick.push(F.unit); }
   }
 }
 

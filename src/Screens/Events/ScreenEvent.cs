@@ -1,3 +1,5 @@
+using Assets.Code.Models;
+
 namespace Assets.Code.Screens.Events {
   public abstract class ScreenEvent { }
 
@@ -12,5 +14,11 @@ namespace Assets.Code.Screens.Events {
   public sealed class ScreenEventChangeToScreen : ScreenEvent {
     public readonly IUsableScreen screen;
     public ScreenEventChangeToScreen(IUsableScreen screen) { this.screen = screen; }
+  }
+
+  public sealed class ScreenEventPlayLevel : ScreenEvent {
+    public readonly WorldModel world;
+    public readonly LevelId level;
+    public ScreenEventPlayLevel(WorldModel world, LevelId level) { this.world = world; this.level = level; }
   }
 }
