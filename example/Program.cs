@@ -29,6 +29,7 @@ namespace Example {
       var world = StandIn.prefab<WorldBinding>("forest");
       StandIn.set(world, "_prefix", "forest", "_cars", new[] { car }, "_unlockedCarCount", 1, "_numberOfLevels", 2);
       StandIn.set(world.levelSelectScreenPrefab, "levelButton", StandIn.prefab<UIClickForwarder>("level button"));
+      StandIn.prefab<WorldStarsText>("stars").transform.SetParent(world.levelSelectScreenPrefab.transform);
       var inLevel = StandIn.prefab<Assets.Code.UI.WorldUIButton>("button in level");
       StandIn.registerScene("forest1", () => Object.Instantiate(inLevel));
       StandIn.registerScene("forest2", () => new GameObject("level 2"));
@@ -70,15 +71,19 @@ namespace Example {
         ("_lotteryScreen", StandIn.prefab<LotteryScreen>())
       }) StandIn.set(gameData.currencyModule, field, prefab);
 
+      var gameConfig = ScriptableObject.CreateInstance<FKRsGameConfig>();
+      StandIn.set(gameConfig.coins.lottery, "_boxPrice", 100);
       var screensPrefab = StandIn.prefab<ScreensBinding>("screens");
       StandIn.set(screensPrefab.GetComponentsInChildren<WorldSelectScreen>()[0], "worldButton", StandIn.prefab<UIClickForwarder>("world button"));
+      StandIn.set(screensPrefab.GetComponentsInChildren<Assets.Code.UI.SubscriptionBinding>()[0],
+        "closedYPos", -100f, "minimalYPos", 50f, "topVisibleYPos", 100f, "screenSwitchAnimationTime", .3f);
       var screens = Object.Instantiate(screensPrefab);
       screens.GetComponentsInChildren<AboutScreen>()[0].gameObject.SetActive(false);
       screens.GetComponentsInChildren<Assets.Code.UI.SubscriptionBinding>()[0].gameObject.SetActive(false);
       var buttons = new GameObject("buttons").transform;
       var main = new GameObject("main").AddComponent<MainFKRs>();
       foreach (var (field, value) in new (string, object)[] {
-        ("gameData", gameData), ("gameConfig", ScriptableObject.CreateInstance<FKRsGameConfig>()),
+        ("gameData", gameData), ("gameConfig", gameConfig),
         ("gameConfigCommon", ScriptableObject.CreateInstance<GameConfigCommon>()), ("screens", screens),
         ("additionalButtonsPanel", buttons), ("mainCamera", new GameObject("camera").AddComponent<Camera>()),
         ("loadingCover", Object.Instantiate(StandIn.prefab<LoadingCoverBinding>())), ("loadingText", new Sprite())

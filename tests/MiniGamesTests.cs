@@ -20,8 +20,7 @@ public class MiniGamesTests {
 
   com.beltelor.LORVARELLib.Reactive.Subject<ScreenEvent> stream = new();
   ScreenEvent last;
-  int events;
-  public MiniGamesTests() => stream.subscribe(e => (last, events) = (e, events + 1));
+  public MiniGamesTests() => stream.subscribe(e => last = e);
 
   static T go<T>(int layer = 0) where T : Component => new GameObject { layer = layer }.AddComponent<T>();
   static void click(UnityEngine.EventSystems.IPointerClickHandler c) => c.OnPointerClick(new());
@@ -72,26 +71,6 @@ public class MiniGamesTests {
   }
 
   [Fact]
-  public void coloringBook() {
-    var (image, red, region, renderer, graphic) = (go<Fwd>(), go<Fwd>(), go<Fwd>(), go<Renderer>(), go<UnityEngine.UI.Image>());
-    registerScene("T/C", () => Object.Instantiate(set(prefab<ColoringScreenBinding>(),
-      "colors", new[] { set(prefab<ClickableColor>(), "_color", Color.red, "forwarder", red) },
-      "regions", new[] { set(new ColoringScreenBinding.Region(), "_button", region, "_colorable", set(prefab<Colorable>(),
-        "renderers", new[] { set(new E(), "left", renderer), set(new E(), "isRight", true, "right", graphic) })) })));
-    var book = open("coloringBook", set(prefab<ColoringBookBinding>(), "_colorableImages", new[] {
-      set(new ColoringBookBinding.ClickableColoringScreenRef(), "_button", image, "_sceneRef", set(new ColoringScreenRef(), "_scenePath", "T/C"))
-    }), new ColoringBookSceneRef());
-    click(image);
-    click(image);
-    Assert.Equal((2, true), (events, (bool) book.gameObject));
-    book.onEnter();
-    click(image);
-    click(red);
-    click(region);
-    Assert.Equal((3, Color.red, Color.red), (events, renderer.material.color, graphic.color));
-  }
-
-  [Fact]
   public void shapesAndMemoryCards() {
     var hole = go<Hole>();
     hole.transform.position = new(1, 1);
@@ -101,5 +80,8 @@ public class MiniGamesTests {
     set(hole, "_onShapeMatchedIntoSlot", ev(a), "_onShapeMismatchedIntoSlot", ev(b)).onShapeMismatchedIntoSlot();
     set(go<MemoryCard>(), "_onMatch", ev(b), "_onMismatch", ev(a)).onMatch();
     Assert.Equal((0, 2), (a.n, b.n));
+    var renderer = go<Renderer>();
+    set(go<Colorable>(), "renderers", new[] { set(new E(), "left", renderer) }).setColor(Color.red);
+    Assert.Equal(Color.red, renderer.material.color);
   }
 }

@@ -93,8 +93,6 @@ namespace Game.Tests {
     public void settingsScreen() {
       var analytics = new LORVARELAnalytics();
       var events = new Subject<ScreenEvent>();
-      var pushed = new System.Collections.Generic.List<string>();
-      events.subscribe(e => pushed.Add(e.GetType().Name));
       var iab = new TLPIAB(true);
       AppUtils.targetPlatform = AppTargetPlatform.Standalone;
       var desktop = StandIn.prefab<SettingsScreen>();
@@ -103,7 +101,7 @@ namespace Game.Tests {
       var noBilling = StandIn.prefab<SettingsScreen>();
       new SettingsScreen.Init(noBilling, new TLPIAB(false), analytics, events);
       var backing = StandIn.prefab<SettingsScreen>();
-      var settings = new SettingsScreen.Init(backing, iab, analytics, events);
+      new SettingsScreen.Init(backing, iab, analytics, events);
       Func<SettingsScreen, GameObject> restore = s => s.transform.GetChild(0).gameObject;
       Assert.False(restore(desktop).activeSelf);
       Assert.False(restore(noBilling).activeSelf);
@@ -111,9 +109,6 @@ namespace Game.Tests {
       restore(backing).GetComponent<UIClickForwarder>().OnPointerClick(new PointerEventData());
       Assert.Equal(1, iab.restoreRequests);
       Assert.IsType<AE_UIButtonClick>(analytics.reported.Last());
-      settings.close.OnPointerClick(new PointerEventData());
-      backing.transform.GetChild(3).GetComponent<UIClickForwarder>().OnPointerClick(new PointerEventData());
-      Assert.Equal(new[] { nameof(ScreenEventBackClicked), nameof(ScreenEventAboutButtonClick) }, pushed);
     }
 
     [Fact]

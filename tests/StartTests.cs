@@ -7,6 +7,7 @@ using Assets.Code.MiniGames;
 using Assets.Code.Models;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Coins;
+using Assets.Code.Screens.Lottery;
 using Assets.Code.Screens.PlayUI;
 using Assets.Code.Screens.Unlock;
 using Assets.Code.UI;
@@ -26,7 +27,7 @@ namespace Game.Tests {
 
     static (ScreensBinding screens, Transform buttons) start(params WorldBinding[] worlds) {
       var (_, screens, buttons) = MainScene.build(worlds);
-      StandIn.run(0.5f);
+      StandIn.run(1);
       return (screens, buttons);
     }
 
@@ -41,6 +42,16 @@ namespace Game.Tests {
 
     static T screen<T>(Component screens) where T : Component => screens.GetComponentsInChildren<T>(true)[0];
 
+    static void back() {
+      StandIn.press(KeyCode.Escape);
+      StandIn.frame();
+    }
+
+    static SubscriptionBinding banner(ScreensBinding screens) => screens.GetComponentsInChildren<SubscriptionBinding>(true).Last();
+
+    static T part<T>(Component root, string name) where T : Component =>
+      root.GetComponentsInChildren<T>(true).First(t => t.name == name);
+
     /** Start → play → world select → a world's button. */
     static void chooseWorld(ScreensBinding screens, int world) {
       click(screen<StartScreen>(screens), "play");
@@ -52,7 +63,7 @@ namespace Game.Tests {
       var (screens, buttons) = start();
       Assert.True(shown<StartScreen>(screens));
       Assert.False(shown<SettingsScreen>(screens));
-      Assert.True(shown<SubscriptionBinding>(screens));
+      Assert.Equal(100f, part<Transform>(banner(screens), "expandableBanner").localPosition.y);
       Assert.Equal("0", buttons.GetComponentsInChildren<UnityEngine.UI.Text>()[0].text);
       Assert.True(shown<UIClickForwarder>(buttons.GetComponentsInChildren<GameCoinsView>()[0]));
     }
@@ -66,19 +77,77 @@ namespace Game.Tests {
 
     [Fact]
     public void navigationThroughEvents() {
-      var (screens, buttons) = start();
-      click(screens.GetComponentsInChildren<StartScreen>()[0], "settings");
-      Assert.True(shown<SettingsScreen>(screens) && !shown<StartScreen>(screens));
-      click(screens.GetComponentsInChildren<SettingsScreen>()[0], "about");
+      var (screens, _) = start();
+      back();
+      Assert.True(shown<StartScreen>(screens));
+      click(screen<StartScreen>(screens), "settings");
+      click(screen<SettingsScreen>(screens), "noAds");
+      Assert.True(shown<NoAdsScreen>(screens) && !shown<SettingsScreen>(screens));
+      back();
+      click(screen<SettingsScreen>(screens), "about");
       Assert.True(shown<AboutScreen>(screens) && !shown<SettingsScreen>(screens));
-      for (var i = 0; i < 2; i++) {
-        StandIn.press(KeyCode.Escape);
+      click(screen<AboutScreen>(screens), "close");
+      Assert.True(shown<SettingsScreen>(screens) && !shown<AboutScreen>(screens));
+      click(screen<SettingsScreen>(screens), "close");
+      Assert.True(shown<StartScreen>(screens) && !shown<SettingsScreen>(screens));
+    }
+
+    [Fact]
+    public void coinsAndBoxes() {
+      var (screens, buttons) = start();
+      var coins = screen<GameCoinsView>(buttons);
+      click(coins, "buyButton");
+      Assert.True(shown<BuyCoinsScreen>(screens) && !shown<UIClickForwarder>(coins));
+      back();
+      Assert.True(shown<UIClickForwarder>(coins));
+      click(buttons, "button");
+      Assert.True(shown<BuyBoxScreen>(screens));
+      PlayerPrefs.SetInt("free-boxes", 1);
+      (screens, buttons) = start();
+      PlayerPrefs.SetInt("free-boxes", 0);
+      click(buttons, "button");
+      Assert.True(shown<LotteryScreen>(screens));
+    }
+
+    [Fact]
+    public void parentalGateAuthorizesTheBanner() {
+      var (screens, _) = start();
+      var b = banner(screens);
+      click(b, "key");
+      back();
+      back();
+      click(screen<ParentalGateScreen>(screens), "pass");
+      StandIn.run(1);
+      Assert.True(shown<StartScreen>(screens) && part<Transform>(b, "expandableBanner").localPosition.y == 440);
+      back();
+      StandIn.run(1);
+      Assert.Equal(100f, part<Transform>(b, "expandableBanner").localPosition.y);
+    }
+
+    [Fact]
+    public void subscribeAsksBilling() {
+      var (screens, _) = start();
+      var b = banner(screens);
+      click(b, "subscribeButton1");
+      Assert.Equal("Wait...", part<UnityEngine.UI.Text>(b, "subscribeButtonText").text);
+      StandIn.frame();
+      Assert.Equal("Subscribe", part<UnityEngine.UI.Text>(b, "subscribeButtonText").text);
+      Assert.True(part<Transform>(b, "subscribeTitleNormalGO").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void missingXPromoIcon() {
+      var (main, screens, _) = MainScene.build();
+      var icons = Enumerable.Range(0, 3).Select(_ => StandIn.prefab<SubscriptionWindowIconBinding>()).ToArray();
+      StandIn.set(banner(screens), "icons", icons);
+      StandIn.set(main, "gameConfigCommon", StandIn.set(ScriptableObject.CreateInstance<GameConfigCommon>(),
+        "_xPromoBaseUrl", "file://" + AppContext.BaseDirectory + "../../../data", "_xPromoIconUrls", new[] { "missing.bin", "icon.bin" }));
+      for (var i = 0; i++ < 200 && !icons[2].image.sprite;) {
+        System.Threading.Thread.Sleep(5);
         StandIn.frame();
       }
-      Assert.True(shown<StartScreen>(screens) && !shown<AboutScreen>(screens) && !shown<SettingsScreen>(screens));
-
-      click(screens.GetComponentsInChildren<SubscriptionBinding>().Single(), "authorizeButton");
-      Assert.True(shown<ParentalGateScreen>(screens));
+      Assert.Equal("icon"u8.ToArray(), icons[2].image.sprite.texture.bytes);
+      Assert.True(shown<StartScreen>(screens) && !icons[1].image.sprite);
     }
 
     static GameObject scene(string path) => SceneManager.GetSceneByPath(path).GetRootGameObjects().Single();
@@ -97,6 +166,7 @@ namespace Game.Tests {
       var (screens, _) = start();
       var plays = PlayerPrefs.GetInt("times|forest1");
       var levels = playForest1(screens);
+      Assert.Equal("0", part<UnityEngine.UI.Text>(levels, "text").text);
       Assert.True(shown<PlayScreen>(screens) && !levels.gameObject.activeSelf && scene("forest1"));
       Assert.Equal(plays + 1, PlayerPrefs.GetInt("times|forest1"));
       StandIn.press(KeyCode.Escape);
@@ -133,7 +203,9 @@ namespace Game.Tests {
     public void miniGamesFromTheMenu() {
       var (screens, buttons) = start();
       click(buttons, "mini games button");
-      var menu = screens.GetComponentsInChildren<MiniGamesScreen>(true)[0];
+      click(buttons, "mini games button");
+      var menu = screen<MiniGamesScreen>(screens);
+      Assert.True(menu.gameObject.activeSelf);
       click(menu, "balloonPoppingButton");
       Assert.False(menu.gameObject.activeSelf);
       StandIn.run(3);

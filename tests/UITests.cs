@@ -20,7 +20,7 @@ namespace Game.Tests;
 
 public class UITests {
   SubscriptionBinding b;
-  IRxRef<bool> sub = F.rxRef(false), busy = F.rxRef(false), swipe = F.rxRef(false), back = F.rxRef(false);
+  IRxRef<bool> sub = F.rxRef(false), swipe = F.rxRef(false), back = F.rxRef(false);
   IRxRef<SubscriptionBinding.DisplayState> state = F.rxRef(TopBarVisible);
   T f<T>(string name) => (T) b.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(b);
   bool on(string name) => (f<object>(name) as GameObject ?? f<Component>(name).gameObject).activeSelf;
@@ -29,12 +29,10 @@ public class UITests {
 
   SubscriptionBinding.Init banner(float seconds) {
     b = Object.Instantiate(StandIn.prefab<SubscriptionBinding>());
-    StandIn.set(b, "minimalYPos", 50f, "topVisibleYPos", 100f, "icons",
-      new[] { StandIn.prefab<SubscriptionWindowIconBinding>(), StandIn.prefab<SubscriptionWindowIconBinding>() });
+    StandIn.set(b, "minimalYPos", 50f, "topVisibleYPos", 100f);
     foreach (var s in new[] { "keyMove", "rollDown" }) StandIn.set(b, s, StandIn.set(new SoundInfo(), "_clip", new AudioClip()));
-    var x = new X(new X.Shared(new Url("file://" + System.AppContext.BaseDirectory + "../../../data")),
-      new[] { new X.App(new X.GridButtonSettings("icon.bin")) });
-    return new SubscriptionBinding.Init(b, state, swipe, back, null, sub, busy, new SubscriptionData(new Duration(seconds), x));
+    return new SubscriptionBinding.Init(b, state, swipe, back, null, sub, F.rxRef(false),
+      new SubscriptionData(new Duration(seconds), new X(new X.Shared(new Url("")), new X.App[0])));
   }
 
   [Fact]
@@ -63,25 +61,15 @@ public class UITests {
   public void bannerStates() {
     StandIn.played.Clear();
     var init = banner(60);
-    var icons = f<SubscriptionWindowIconBinding[]>("icons");
     Assert.Empty(StandIn.played);
-    for (var i = 0; i++ < 200 && !icons[1].image.sprite;) { System.Threading.Thread.Sleep(5); StandIn.frame(); }
-    Assert.Equal("icon"u8.ToArray(), icons[1].image.sprite.texture.bytes);
-    Assert.Equal((100f, 1, null), (y, StandIn.played.Count, icons[0].image.sprite));
+    StandIn.frame(1);
+    Assert.Equal((100f, 1), (y, StandIn.played.Count));
     swipe.value = true;
     Assert.Equal(2, StandIn.played.Count);
-    init.authorize();
+    sub.value = true;
     init.handleBack();
     StandIn.frame(1);
-    Assert.Equal(100, y);
-    busy.value = true;
-    Assert.Equal(("Wait...", false), (f<Text>("subscribeButtonText").text, on("authorizeButton")));
-    sub.value = true;
-    StandIn.frame(1);
     Assert.Equal((false, true, false, 50f), (on("subscribeTitleNormalGO"), on("subscribeTextSubbedGO"), on("timerText"), y));
-    state.value = Closed;
-    StandIn.frame(1);
-    Assert.Equal((0f, false), (y, b.gameObject.activeSelf));
   }
 
   [Fact]

@@ -67,7 +67,7 @@ namespace Assets.Code.Init {
   }
 
   public class MainController<A, S, P> where A : AdsInitPart where S : ScreensInitPart where P : PurchasesInitPart {
-    /** Builds the ads, the selected world, the screens and the purchases, then shows the start screen. */
+    /** Builds the ads, the selected world and the screens, shows the start screen, then builds the purchases. */
     protected static IEnumerator init(
       MainControllerCommonArgs args, Fn<A> createAds, Fn<IRxRef<WorldModel>, A, S> createScreens,
       Fn<S, P> createPurchases
@@ -76,8 +76,8 @@ namespace Assets.Code.Init {
       yield return null;
       var screens = createScreens(RxRef.a(args.modelsInitPart.wModels[0]), ads);
       yield return null;
-      createPurchases(screens);
       screens.screenController.goToNextScreen(screens.screens.start);
+      createPurchases(screens);
     }
   }
 

@@ -15,21 +15,31 @@ namespace Assets.Code.Init {
     public PurchasesInitPart(PurchasesInitPartArgs args) {
       var screensPart = args.screensInitPart;
       var main = screensPart.args.main;
+      var events = screensPart.args.eventStream;
       var displayState = RxRef.a(Minimal);
       screensPart.screenController.active.subscribe(s =>
         displayState.value = s == args.screens.start ? TopBarVisible : s == args.screens.play ? Closed : Minimal
       );
       var subscribed = main.iapStates.isPurchased(args.iaps.subscription);
       subscribed.subscribe(args.setSubscriptionActive);
+      var contacting = RxRef.a(false);
 
       var backing = args.screens.subscriptionPrefab.clone(parent: args.screens.start.gameObject.transform.parent);
       var banner = new SubscriptionBinding.Init(
         backing, displayState, RxVal.cached(false), RxVal.cached(false), backing.GetComponent<SwipeMonoBehaviour>(),
-        subscribed, RxVal.cached(false), main.gameConfigCommon.subscription
+        subscribed, contacting, main.gameConfigCommon.subscription
       );
-      banner.authorizeClicked.subscribe(_ =>
-        screensPart.args.eventStream.push(new ScreenEventChangeToScreen(args.screens.parentalGate))
-      );
+      banner.authorizeClicked.subscribe(_ => events.push(new ScreenEventChangeToScreen(args.screens.parentalGate)));
+      args.screens.parentalGate.passButton.onClick.subscribe(_ => {
+        screensPart.screenController.back();
+        banner.authorize();
+      });
+      foreach (var button in new[] { banner.subButton1, banner.subButton2, banner.subButton3 })
+        button.onClick.subscribe(_ => {
+          contacting.value = true;
+          args.tlpIab.purchase(args.iaps.subscription).onComplete(__ => contacting.value = false);
+        });
+      args.noAds.onClick.subscribe(_ => events.push(new ScreenEventChangeToScreen(args.screens.noAds)));
       screensPart.subscription = F.some(banner);
     }
   }
@@ -38,6 +48,7 @@ namespace Assets.Code.Init {
     public PurchasesInitPartFKRs(
       PurchasesInitPartArgs args, FKRsGameConfig gameConfig, GameCoinsModel gameCoins, GameCoinsView gameCoinsView,
       BuyCoinsScreen.Init buyCoinsScreen, string[] coinIAPs
-    ) : base(args) { }
+    ) : base(args) =>
+      gameCoinsView.buyClicked.subscribe(_ => args.screensInitPart.args.eventStream.push(new ScreenEventChangeToScreen(buyCoinsScreen)));
   }
 }

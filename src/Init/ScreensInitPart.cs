@@ -101,7 +101,7 @@ namespace Assets.Code.Init {
       events.subscribe(e => {
         switch (e) {
           case ScreenEventBackClicked _: screenController.userClickedBack(); break;
-          case ScreenEventChangeToScreen change: screenController.goToNextScreen(change.screen); break;
+          case ScreenEventChangeToScreen change when change.screen != screenController.active.value: screenController.goToNextScreen(change.screen); break;
           case ScreenEventAboutButtonClick _: screenController.goToNextScreen(screens.about); break;
           case ScreenEventPlayLevel play:
             play.world.levelStarted(play.level);
@@ -130,10 +130,18 @@ namespace Assets.Code.Init {
       BuyBoxButton.Init buyBoxButton, Future<Unit> noAdsDisabled
     ) : this(
       args, gameState, new BuyCoinsScreen.Init(buyCoinsScreen), inBuyCoinsScreen,
-      miniGames(args, gameData).Concat(new IScreen[] {
-        new BuyBoxScreen.Init(buyBoxScreen), new LotteryScreen.Init(lotteryScreen)
-      })
+      miniGames(args, gameData).Concat(
+        buyBox(args, buyBoxButton, new BuyBoxScreen.Init(buyBoxScreen), new LotteryScreen.Init(lotteryScreen))
+      )
     ) { }
+
+    /** The buy-box button opens the lottery while it shows available, else the buy-box screen. */
+    static IScreen[] buyBox(
+      ScreensInitPartArgs args, BuyBoxButton.Init button, BuyBoxScreen.Init buyBox, LotteryScreen.Init lottery
+    ) {
+      button.onClick.subscribe(_ => args.eventStream.push(new ScreenEventChangeToScreen(button.available.value ? lottery : buyBox)));
+      return new IScreen[] { buyBox, lottery };
+    }
 
     ScreensInitPartFKR(
       ScreensInitPartArgs args, FKRsStateModel gameState, BuyCoinsScreen.Init buyCoins,

@@ -47,6 +47,8 @@ namespace Assets.Code.Screens {
       public UIClickForwarder settingsButton => backing.settings;
       public UIClickForwarder playButton => backing.play;
       public Init(StartScreen backing) : base(backing, ScreensEnum.Start) { }
+      /** The first screen: back keeps it. */
+      public override bool handleBack() => true;
     }
   }
 
@@ -71,17 +73,24 @@ namespace Assets.Code.Screens {
   }
 
   public class ParentalGateScreen : ScreenBehaviour {
+    /** The gate's right answer, laid out by the scene. */
+    [SerializeField, NotNull] UIClickForwarder pass;
+
     public class Init : ScreenInit<ParentalGateScreen> {
+      public UIClickForwarder passButton => backing.pass;
       public Init(ParentalGateScreen backing) : base(backing, ScreensEnum.ParentalGate) { }
     }
   }
 
   public class AboutScreen : ScreenBehaviour {
+    [SerializeField, NotNull] UIClickForwarder close;
+
     public class Init : ScreenInit<AboutScreen> {
       public Init(
         AboutScreen backing, IObserver<ScreenEvent> eventStream, DataCollectionAllowed dataCollectionAllowed,
         Factories.DialogFactory dialogFactory
-      ) : base(backing, ScreensEnum.About) { }
+      ) : base(backing, ScreensEnum.About) =>
+        backing.close.onClick.subscribe(_ => eventStream.push(ScreenEventBackClicked.default_));
     }
   }
 

@@ -37,6 +37,8 @@ namespace com.beltelor.LORVARELGame.tlpiab {
   public partial interface ITLPIAB {
     Future<Option<ITLPIAB>> billingSupported { get; }
     void restorePurchases();
+    /** Asks to buy the product; completes when billing answers. */
+    Future<Unit> purchase(string product);
   }
 
   /** Billing on a device that answers unpaid; it restores nothing. */
@@ -45,6 +47,13 @@ namespace com.beltelor.LORVARELGame.tlpiab {
     public Future<Option<ITLPIAB>> billingSupported { get; }
     public TLPIAB(bool supported) { billingSupported = Future.successful(supported ? F.some<ITLPIAB>(this) : F.none<ITLPIAB>()); }
     public void restorePurchases() => restoreRequests++;
+
+    /** Nothing is bought: the request ends after a frame. */
+    public Future<Unit> purchase(string product) {
+      var answer = Future.async<Unit>(out var promise);
+      ASync.EveryFrame(() => { promise.complete(F.unit); return false; });
+      return answer;
+    }
   }
 }
 

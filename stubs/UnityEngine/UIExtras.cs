@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine (not rebuilt): UI text, rect transforms, camera projection, textures, curves, pointer events.
-using System;
-
 namespace UnityEngine {
   public struct Rect {
     public Vector2 size;
@@ -18,13 +16,12 @@ namespace UnityEngine {
   }
 
   public partial class Camera {
-    public bool orthographic = true;
-    public float orthographicSize = 5, fieldOfView = 60, aspect = 16 / 9f;
+    public float orthographicSize = 5, aspect = 16 / 9f;
 
+    /** An orthographic camera's projection. */
     public Vector3 WorldToViewportPoint(Vector3 p) {
       var d = p - transform.position;
-      var h = orthographic ? orthographicSize : d.z * (float) Math.Tan(fieldOfView * Math.PI / 360);
-      return new Vector3(d.x / (2 * h * aspect) + .5f, d.y / (2 * h) + .5f, d.z);
+      return new Vector3(d.x / (2 * orthographicSize * aspect) + .5f, d.y / (2 * orthographicSize) + .5f, d.z);
     }
   }
 
