@@ -101,7 +101,8 @@ namespace Assets.Code.Init {
       events.subscribe(e => {
         switch (e) {
           case ScreenEventBackClicked _: screenController.userClickedBack(); break;
-          case ScreenEventChangeToScreen change when change.screen != screenController.active.value: screenController.goToNextScreen(change.screen); break;
+          case ScreenEventChangeToScreen change when change.screen != screenController.active.value:
+            screenController.goToNextScreen(change.screen); break;
           case ScreenEventAboutButtonClick _: screenController.goToNextScreen(screens.about); break;
           case ScreenEventPlayLevel play:
             play.world.levelStarted(play.level);
