@@ -74,7 +74,10 @@ namespace Example {
       var gameConfig = ScriptableObject.CreateInstance<FKRsGameConfig>();
       StandIn.set(gameConfig.coins.lottery, "_boxPrice", 100);
       var screensPrefab = StandIn.prefab<ScreensBinding>("screens");
-      StandIn.set(screensPrefab.GetComponentsInChildren<WorldSelectScreen>()[0], "worldButton", StandIn.prefab<UIClickForwarder>("world button"));
+      var worldSelect = screensPrefab.GetComponentsInChildren<WorldSelectScreen>()[0];
+      foreach (var blank in new Component[] { worldSelect, world.levelSelectScreenPrefab })
+        Object.Destroy(blank.GetComponentsInChildren<UIClickForwarder>()[0].gameObject);
+      StandIn.set(worldSelect, "worldButton", StandIn.prefab<UIClickForwarder>("world button"));
       StandIn.set(screensPrefab.GetComponentsInChildren<Assets.Code.UI.SubscriptionBinding>()[0],
         "closedYPos", -100f, "minimalYPos", 50f, "topVisibleYPos", 100f, "screenSwitchAnimationTime", .3f);
       var screens = Object.Instantiate(screensPrefab);

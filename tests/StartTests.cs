@@ -116,6 +116,9 @@ namespace Game.Tests {
       click(b, "key");
       back();
       back();
+      StandIn.run(1);
+      Assert.True(shown<StartScreen>(screens) && part<Transform>(b, "expandableBanner").localPosition.y == 440);
+      back();
       click(screen<ParentalGateScreen>(screens), "pass");
       StandIn.run(1);
       Assert.True(shown<StartScreen>(screens) && part<Transform>(b, "expandableBanner").localPosition.y == 440);
@@ -163,14 +166,16 @@ namespace Game.Tests {
 
     [Fact]
     public void playALevel() {
-      var (screens, _) = start();
+      var (screens, buttons) = start();
       var plays = PlayerPrefs.GetInt("times|forest1");
       var levels = playForest1(screens);
       Assert.Equal("0", part<UnityEngine.UI.Text>(levels, "text").text);
-      Assert.True(shown<PlayScreen>(screens) && !levels.gameObject.activeSelf && scene("forest1"));
+      Assert.True(shown<PlayScreen>(screens) && !levels.gameObject.activeSelf && !part<Transform>(screens, "background").gameObject.activeSelf);
       Assert.Equal(plays + 1, PlayerPrefs.GetInt("times|forest1"));
-      StandIn.press(KeyCode.Escape);
-      StandIn.frame();
+      click(buttons, "buyButton");
+      back();
+      Assert.True(shown<PlayScreen>(screens) && scene("forest1"));
+      back();
       Assert.True(levels.gameObject.activeSelf && !shown<PlayScreen>(screens));
       Assert.Empty(SceneManager.GetSceneByPath("forest1").GetRootGameObjects());
     }
@@ -195,7 +200,7 @@ namespace Game.Tests {
       var forestScreens = new Component[] { screen<LevelSelectScreen>(screens), screen<CarSelectScreenBase>(screens) };
       chooseWorld(screens, 1);
       Assert.True(shown<WorldUnlockScreen>(screens) && forestScreens.All(s => !s));
-      Assert.Equal(2, screen<WorldSelectScreen>(screens).GetComponentsInChildren<UIClickForwarder>(true).Count(f => f.name == "world button"));
+      Assert.Equal(2, screen<WorldSelectScreen>(screens).GetComponentsInChildren<UIClickForwarder>(true).Length);
       Assert.Single(screens.GetComponentsInChildren<LevelSelectScreen>(true));
     }
 

@@ -74,7 +74,8 @@ namespace Assets.Code.Init {
         main.ggPromotion
       );
       screenController = new ScreenController(
-        screens.background.SetActive, main.analytics, events, () => subscription.fold(false, s => s.handleBack())
+        screens.background.SetActive, main.analytics, events,
+        () => screenController.active.value != screens.parentalGate && subscription.fold(false, s => s.handleBack())
       );
 
       var settingsScreen = new UsableForwardedScreen<SettingsScreen.Init>(screens.settings);
@@ -90,10 +91,10 @@ namespace Assets.Code.Init {
         SceneManager.LoadScene(scene, LoadSceneMode.Additive);
         levelScenes.Add(scene);
         foreach (var root in SceneManager.GetSceneAt(SceneManager.sceneCount - 1).GetRootGameObjects())
-          root.transform.position += offset;
+          root.transform.position += (Vector3) offset;
       }
       screenController.active.subscribe(s => {
-        if (s == screens.play) return;
+        if (s != screens.levelSelect.value) return;
         foreach (var scene in levelScenes) SceneManager.UnloadSceneAsync(scene);
         levelScenes.Clear();
       });

@@ -28,6 +28,7 @@ namespace Assets.Code.Screens {
 
       public override GameObject gameObject => backing.gameObject;
       public Camera camera => backing._camera;
+      public override bool useBackground => false;
 
       public Init(
         PlayScreen backing, PausePanelBinding pausePanelPrefab, Option<RevivePopupBinding> revivePopupPrefab,
