@@ -81,7 +81,6 @@ namespace Example {
       StandIn.set(screensPrefab.GetComponentsInChildren<Assets.Code.UI.SubscriptionBinding>()[0],
         "closedYPos", -100f, "minimalYPos", 50f, "topVisibleYPos", 100f, "screenSwitchAnimationTime", .3f);
       var screens = Object.Instantiate(screensPrefab);
-      screens.GetComponentsInChildren<AboutScreen>()[0].gameObject.SetActive(false);
       screens.GetComponentsInChildren<Assets.Code.UI.SubscriptionBinding>()[0].gameObject.SetActive(false);
       var buttons = new GameObject("buttons").transform;
       var main = new GameObject("main").AddComponent<MainFKRs>();

@@ -34,6 +34,7 @@ public class MiniGamesTests {
       game + "Scene", set(scene, "_scenePath", game))), stream,
       new(prefab<LoadingCoverBinding>(), null), ImmutableList.Create(prefab<CarBinding>()).toNonEmpty().get);
     click(button);
+    frame();
     return changed;
   }
 
@@ -67,6 +68,7 @@ public class MiniGamesTests {
     Assert.False(car);
 
     click(restart);
+    frame();
     Assert.Single(changed.gameObject.GetComponentsInChildren<Balloon>());
   }
 

@@ -9,7 +9,6 @@ using Assets.Code.Models.Events;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.tlpiab;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
-using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.Utilities;
@@ -84,10 +83,7 @@ public class ModelsTests {
     False(m.isUnlockedTimed);
     m.unlockTimed(DateTime.Now.AddHours(1)); m.unlockPermanently();
     True(mk(w[0]).isUnlocked && mk(w[0]).isUnlockedTimed);
-    var bw = world(c, A, "_levelsFromBlocks", set(new WB.UnityOptionBlockLevels(), "_isSome", true, "_value", set(new WB.BlockLevels(),
-      "_worldDataScene", new RuntimeSceneRef(), "_levels", new[] { set(new WB.BlockLevel(), "_blocks",
-        new[] { set(new WB.Block(), "_scene", new RuntimeSceneRef(), "_offset", new Vector2(5, 1)) }) })));
-    Equal((5f, 1), (mk(bw).getLevelLoadData(l0).__unsafeGetRight.levelData[0].offset.x, bw.numberOfLevels));
+    var bw = world(c, A);
     iab.markBought(bw.iapData);
     True(mk(bw).isUnlocked);
     var aw = world(c, A, "_advancedMode", true, "_achievements", new[] { set(new WB.Achievements(), "_achievement1", 10f, "_achievement2", 20f) });

@@ -41,6 +41,7 @@ namespace Game.Tests {
       GameObject root = null;
       StandIn.registerScene(path, () => root = new GameObject(path));
       SceneManager.LoadScene(path, LoadSceneMode.Additive);
+      StandIn.frame();
       return root;
     }
 

@@ -13,6 +13,7 @@ using Assets.Code.Screens.Unlock;
 using Assets.Code.UI;
 using Assets.modules.code_events.Events;
 using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Utilities;
 using Example;
 using UnityEngine;
@@ -62,7 +63,7 @@ namespace Game.Tests {
     public void startShowsStartScreenCoinsAndBanner() {
       var (screens, buttons) = start();
       Assert.True(shown<StartScreen>(screens));
-      Assert.False(shown<SettingsScreen>(screens));
+      Assert.False(shown<SettingsScreen>(screens) || shown<AboutScreen>(screens));
       Assert.Equal(100f, part<Transform>(banner(screens), "expandableBanner").localPosition.y);
       Assert.Equal("0", buttons.GetComponentsInChildren<UnityEngine.UI.Text>()[0].text);
       Assert.True(shown<UIClickForwarder>(buttons.GetComponentsInChildren<GameCoinsView>()[0]));
@@ -181,9 +182,24 @@ namespace Game.Tests {
     }
 
     [Fact]
+    public void blocksMoveByTheirOffsets() {
+      RuntimeSceneRef at(string path) => StandIn.set(new RuntimeSceneRef(), "_scenePath", path);
+      StandIn.registerScene("block", () => new GameObject());
+      var (screens, _) = start(StandIn.set(world("blocks", 0), "_alwaysUnlocked", true, "_levelsFromBlocks", StandIn.set(
+        new WorldBinding.UnityOptionBlockLevels(), "_isSome", true, "_value", StandIn.set(new WorldBinding.BlockLevels(), "_worldDataScene", at("data"),
+        "_levels", new[] { StandIn.set(new WorldBinding.BlockLevel(), "_blocks", new[] {
+          StandIn.set(new WorldBinding.Block(), "_scene", at("block"), "_offset", new Vector2(5, 1)) }) }))));
+      chooseWorld(screens, 2);
+      click(screen<LevelSelectScreen>(screens), "levelButton", 1);
+      StandIn.frame();
+      Assert.Equal(new Vector3(5, 1), scene("block").transform.position);
+    }
+
+    [Fact]
     public void worldButtonInALevel() {
       var (screens, _) = start();
       playForest1(screens);
+      StandIn.frame();
       var hit = new GameObject();
       StandIn.set(scene("forest1").GetComponent<WorldUIButton>(),
         "onDownCodeEvents", new CodeEvent[] { StandIn.set(new SetActiveCodeEvent(), "target", hit) });
@@ -212,6 +228,7 @@ namespace Game.Tests {
       var menu = screen<MiniGamesScreen>(screens);
       Assert.True(menu.gameObject.activeSelf);
       click(menu, "balloonPoppingButton");
+      StandIn.frame();
       Assert.False(menu.gameObject.activeSelf);
       StandIn.run(3);
       var balloons = scene(MainScene.balloonScene).GetComponentsInChildren<Balloon>();
@@ -222,7 +239,9 @@ namespace Game.Tests {
       Assert.True(menu.gameObject.activeSelf);
 
       click(menu, "coloringBookButton");
+      StandIn.frame();
       click(scene(MainScene.coloringBookScene).transform, "page");
+      StandIn.frame();
       var coloring = scene(MainScene.coloringScene);
       Assert.False(scene(MainScene.coloringBookScene).activeSelf);
       click(coloring.GetComponentsInChildren<ClickableColor>()[0], "forwarder");

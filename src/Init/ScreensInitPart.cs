@@ -90,8 +90,13 @@ namespace Assets.Code.Init {
       void load(string scene, Vector2 offset) {
         SceneManager.LoadScene(scene, LoadSceneMode.Additive);
         levelScenes.Add(scene);
-        foreach (var root in SceneManager.GetSceneAt(SceneManager.sceneCount - 1).GetRootGameObjects())
-          root.transform.position += (Vector3) offset;
+        var loading = SceneManager.GetSceneAt(SceneManager.sceneCount - 1);
+        // Loaded next frame.
+        ASync.EveryFrame(() => {
+          foreach (var root in loading.GetRootGameObjects())
+            root.transform.position += (Vector3) offset;
+          return false;
+        });
       }
       screenController.active.subscribe(s => {
         if (s != screens.levelSelect.value) return;

@@ -49,8 +49,6 @@ namespace Assets.Code.Screens {
     void setActive(bool active) {
       foreach (var go in SceneManager.GetSceneByPath(sceneRef.scenePath).GetRootGameObjects()) go.SetActive(active);
     }
-
-    public override string ToString() => $"{nameof(ScreenAssociatedScene)}({sceneRef.scenePath})";
   }
 }
 

@@ -111,7 +111,7 @@ namespace Assets.Code.Screens
         );
 
         var builder = new List<IScreen> {
-          start, worldSelect, worldUnlock, noAds, play, parentalGate, settings
+          start, worldSelect, worldUnlock, noAds, play, parentalGate, settings, about
         };
 
         // Add screens

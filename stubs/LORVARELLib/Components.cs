@@ -19,7 +19,6 @@ namespace com.beltelor.LORVARELLib.Data {
   public class RuntimeSceneRef {
     [SerializeField] string _scenePath;
     public string scenePath => _scenePath;
-    public override string ToString() => $"{nameof(RuntimeSceneRef)}({_scenePath})";
   }
 }
 
@@ -27,7 +26,6 @@ namespace com.beltelor.LORVARELLib.Data.scenes {
   public struct SceneName {
     public readonly string name;
     public SceneName(string name) { this.name = name; }
-    public override string ToString() => $"{nameof(SceneName)}({name})";
   }
 }
 

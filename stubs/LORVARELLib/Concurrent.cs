@@ -42,8 +42,6 @@ namespace com.beltelor.LORVARELLib.Concurrent {
       onComplete(a => p.complete(f(a)));
       return future;
     }
-
-    public override string ToString() => $"Future({value})";
   }
 
   public static partial class Future {

@@ -11,9 +11,7 @@ namespace com.beltelor.LORVARELLib.Functional {
   public delegate B Fn<in A, out B>(A a);
   public delegate C Fn<in A, in B, out C>(A a, B b);
 
-  public struct Unit {
-    public override string ToString() => "()";
-  }
+  public struct Unit { }
 
   public sealed record Tpl<A, B>(A _1, B _2);
   public sealed record Tpl<A, B, C>(A _1, B _2, C _3);
@@ -42,7 +40,6 @@ namespace com.beltelor.LORVARELLib.Functional {
     public override int GetHashCode() => isSome ? EqualityComparer<A>.Default.GetHashCode(value) : 0;
     public static bool operator ==(Option<A> a, Option<A> b) => a.Equals(b);
     public static bool operator !=(Option<A> a, Option<A> b) => !a.Equals(b);
-    public override string ToString() => isSome ? $"Some({value})" : "None";
   }
 
   public readonly partial struct Either<A, B> {
@@ -62,7 +59,6 @@ namespace com.beltelor.LORVARELLib.Functional {
     public A __unsafeGetLeft => left;
     public B __unsafeGetRight => right;
     public Option<B> rightValue => isRight ? F.some(right) : Option<B>.None;
-    public override string ToString() => isRight ? $"Right({right})" : $"Left({left})";
   }
 
   public static partial class F {

@@ -49,13 +49,15 @@ namespace com.beltelor.LORVARELLib.Data {
 
   [Serializable]
   public class RuntimeSceneRefWithComponent<A> : RuntimeSceneRef where A : Component {
-    /** Loads the scene and finds its A. */
+    /** Loads the scene and finds its A next frame. */
     public Future<A> load(LoadSceneMode mode = LoadSceneMode.Single) {
       SceneManager.LoadScene(scenePath, mode);
-      return Future.successful(
-        SceneManager.GetSceneAt(SceneManager.sceneCount - 1).GetRootGameObjects()
-          .SelectMany(go => go.GetComponentsInChildren<A>(true)).First()
+      var scene = SceneManager.GetSceneAt(SceneManager.sceneCount - 1);
+      var future = Future.async<A>(out var promise);
+      ASync.EveryFrame(() =>
+        !promise.tryComplete(scene.GetRootGameObjects().SelectMany(go => go.GetComponentsInChildren<A>(true)).First())
       );
+      return future;
     }
   }
 }

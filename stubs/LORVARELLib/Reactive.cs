@@ -69,8 +69,6 @@ namespace com.beltelor.LORVARELLib.Reactive {
       onEvent(_value);
       return sub;
     }
-
-    public override string ToString() => $"RxRef({_value})";
   }
 
   public static class RxRef {

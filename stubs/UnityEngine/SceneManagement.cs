@@ -25,17 +25,21 @@ namespace UnityEngine.SceneManagement {
 
     public static Scene GetSceneAt(int index) => loaded[index];
 
+    /** Builds the scene next frame, as Unity does. */
     public static void LoadScene(string pathOrName, LoadSceneMode mode = LoadSceneMode.Single) {
       if (mode == LoadSceneMode.Single)
         foreach (var s in loaded.ToArray()) UnloadSceneAsync(s.path);
       var scene = new Scene(pathOrName);
       loaded.Add(scene);
-      StandIn.created = new List<GameObject>();
-      try {
-        if (StandIn.sceneBuilders.TryGetValue(pathOrName, out var build)) build();
-        scene.roots.AddRange(StandIn.created.Where(go => go.transform.parent == null));
-      }
-      finally { StandIn.created = null; }
+      StandIn.everyFrame.Add(() => {
+        StandIn.created = new List<GameObject>();
+        try {
+          if (StandIn.sceneBuilders.TryGetValue(pathOrName, out var build)) build();
+          scene.roots.AddRange(StandIn.created.Where(go => go.transform.parent == null));
+        }
+        finally { StandIn.created = null; }
+        return false;
+      });
     }
 
     public static AsyncOperation UnloadSceneAsync(string path) {

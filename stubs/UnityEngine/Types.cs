@@ -14,13 +14,11 @@ namespace UnityEngine {
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
     public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
     public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y);
-    public override string ToString() => $"({x}, {y}, {z})";
   }
 
   public partial struct Vector2 {
     public float x, y;
     public Vector2(float x, float y) { this.x = x; this.y = y; }
-    public override string ToString() => $"({x}, {y})";
   }
 
   public partial struct Color {
@@ -28,7 +26,6 @@ namespace UnityEngine {
     public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
     public static Color white => new Color(1, 1, 1);
     public static Color red => new Color(1, 0, 0);
-    public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
   }
 
   public struct Quaternion { }
