@@ -48,9 +48,9 @@ namespace Assets.Code.Init
          
       var isOnline = args.iab.billingSupported.toRxVal().map(opt => opt.flatten().isSome);
       
-      var inBuyCcoinsScreen = Future<IRxVal<bool>>.async(out var inBuyCoinsScreenPromise).toRxVal(false);
+      var inBuyCoinsScreen = Future<IRxVal<bool>>.async(out var inBuyCoinsScreenPromise).toRxVal(false);
 
-      var canBuyCoinsLater = isOnline.zip(inBuyCcoinsScreen, args.unlockedAll)
+      var canBuyCoinsLater = isOnline.zip(inBuyCoinsScreen, args.unlockedAll)
         .map(t => t.ua((bs, ibcs, unlockedAll) => bs && !ibcs && !unlockedAll));
 
       var gameCoinsView = gameData.currencyModule.gameCoinsView.clone(
@@ -101,7 +101,7 @@ namespace Assets.Code.Init
 
       var coinIAPs = gameData.currencyModule.buyCoins;
 
-      Func<bool> hasLockedCars = () => args.commonArgs.modelsInitPart.wModels.Any(worlds => worlds.carsSkinModels.Any(car => car.isUnlocked.value == false));
+      Func<bool> hasLockedCars = () => args.commonArgs.modelsInitPart.wModels.Any(world => world.carsSkinModels.Any(car => car.isUnlocked.value == false));
       
       var carUnlocksController = new CarUnlocksController(gameConfig.carSelectCfg.newCarUnlockingModel, hasLockedCars, notifications, args.analytics);
 

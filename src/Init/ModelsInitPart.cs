@@ -62,22 +62,22 @@ namespace Assets.Code.Init {
 
       timing.openScope("unlock cars");
       {
-        Act<CarBinding> a = (car) => CarsSkinModel.forBinding(iab, car).unlockTemporary();
+        Act<CarBinding> unlock = (car) => CarsSkinModel.forBinding(iab, car).unlockTemporary();
         var firstWorld = gameData.worlds[0];
         if (gameData.defaultCarsType == DataForGameType.DefaultCarsType.FIRST_WORLD_AND_ADDITIONAL)
         {
           var cars_copy = firstWorld.cars;
           for (int i = 0; i < cars_copy.Length; i++)
           {
-            if (i < firstWorld.unlockedCarCount) a(cars_copy[i]);
+            if (i < firstWorld.unlockedCarCount) unlock(cars_copy[i]);
           }
         }
-        foreach (var car in gameData.additionalDefaultCars) a(car);
+        foreach (var car in gameData.additionalDefaultCars) unlock(car);
 
         foreach (var w in gameData.worlds.Skip(1)) {
             var carTypes = firstWorld.defaultCars.SelectMany(c => c.types);
           if (!w.carTypesCompatibleWithThisWorld.Overlaps(carTypes)) {
-            foreach (var car in w.defaultCars) a(car);
+            foreach (var car in w.defaultCars) unlock(car);
           }
         }
       }

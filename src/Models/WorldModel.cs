@@ -147,15 +147,15 @@ namespace Assets.Code.Models {
 
         if (isAdvanced) {
           var achPrefs = achievements[levelId.value];
-          var binding = this.binding.getAchievements(levelId);
+          var levelAchievements = binding.getAchievements(levelId);
 
           var currentAchvs = new BitVector32(achPrefs.value);
           var ach1before = currentAchvs[1];
           var ach2before = currentAchvs[2];
           var ach3before = currentAchvs[4];
 
-          var ach1now = data.checkAchievement(binding.achievement1);
-          var ach2now = data.checkAchievement(binding.achievement2);
+          var ach1now = data.checkAchievement(levelAchievements.achievement1);
+          var ach2now = data.checkAchievement(levelAchievements.achievement2);
           var ach3now = data.advanced.get.perfectRun;
 
           var ach1after = ach1before || ach1now;

@@ -166,7 +166,7 @@ namespace Assets.Code.Screens {
         autoPlay.car = carObject;
         carObject.collisions
           .filter(collision2D => collision2D.gameObject.layer == (int) SRLayers.Terrain)
-          .subscribeForOneEvent(opt => autoPlay.go = true);
+          .subscribeForOneEvent(_ => autoPlay.go = true);
         
         // Destroy when touching a destruction collider.
         carObject.collisions

@@ -120,7 +120,7 @@ namespace Assets.Code.Screens
           i -= 1;
         }
 
-        for (int worked = 0; worked < i; worked++) {
+        for (int popped = 0; popped < i; popped++) {
           var screen = stack.Pop();
           cleanupScreen(screen, ref loadedSceneCount, log);
         }
@@ -146,8 +146,8 @@ namespace Assets.Code.Screens
           // Screens can share scenes
           if (otherScreensScenes.All(s => s != oldScene)) {
             var scene = UnityEngine.SceneManagement.SceneManager.GetSceneByPath(oldScene.sceneRef.scenePath);
-            foreach (var component in scene.GetRootGameObjects())
-              component.SetActive(false);
+            foreach (var root in scene.GetRootGameObjects())
+              root.SetActive(false);
 
             if (loadedSceneCount == 1) {
               if (log.isDebug()) log.debug("Unloading last scene by loading empty scene");

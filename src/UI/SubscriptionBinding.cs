@@ -183,15 +183,15 @@ namespace Assets.Code.UI {
           uiClickForwarder.onClick.subscribe(_ => tryCloseBanner());
 
         {
-          IDisposable defaultCallback(UIClickForwarder uiClickForwarder) =>
+          IDisposable openCallback(UIClickForwarder uiClickForwarder) =>
             uiClickForwarder.onClick.subscribe(_ => expanded.value = true);
 
           closeCallback(backing.closeClick);
 
           pressBack.onTrue(tryCloseBanner);
 
-          defaultCallback(backing.key);
-          defaultCallback(backing.subscribeOpenButton);
+          openCallback(backing.key);
+          openCallback(backing.subscribeOpenButton);
           
           backing.authorizeButton.onClick
             .subscribe(_authorizeClicked);
