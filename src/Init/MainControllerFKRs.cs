@@ -101,7 +101,7 @@ namespace Assets.Code.Init
 
       var coinIAPs = gameData.currencyModule.buyCoins;
 
-      Func<bool> hasLockedCars = () => args.commonArgs.modelsInitPart.wModels.Any(world => world.carsSkinModels.Any(car => car.isUnlocked.value == false));
+      Func<bool> hasLockedCars = () => wModels.Any(world => world.carsSkinModels.Any(car => car.isUnlocked.value == false));
       
       var carUnlocksController = new CarUnlocksController(gameConfig.carSelectCfg.newCarUnlockingModel, hasLockedCars, notifications, args.analytics);
 
@@ -109,7 +109,7 @@ namespace Assets.Code.Init
         args.commonArgs,
         () => new AdsInitPartFKRs(
           new AdsInitPartArgs(args.offerwall, args.ads, args.analytics, args.gameConfigCommon, args.ggPromotion),
-          args.commonArgs.modelsInitPart.wModels,
+          wModels,
           gameConfig
         ),
         (selectedWorld, ads) => new ScreensInitPartFKR(
@@ -131,7 +131,7 @@ namespace Assets.Code.Init
         ),
         screensPart => new PurchasesInitPartFKRs(
           new PurchasesInitPartArgs(
-            args, gameData.gameIAPs, (ScreensInitPart) screensPart
+            args, gameData.gameIAPs, screensPart
           ),
           gameConfig,
           gameState.gameCoins,

@@ -66,10 +66,9 @@ namespace Assets.Code.Init {
         var firstWorld = gameData.worlds[0];
         if (gameData.defaultCarsType == DataForGameType.DefaultCarsType.FIRST_WORLD_AND_ADDITIONAL)
         {
-          var cars_copy = firstWorld.cars;
-          for (int i = 0; i < cars_copy.Length; i++)
+          for (int i = 0; i < firstWorld.cars.Length; i++)
           {
-            if (i < firstWorld.unlockedCarCount) unlock(cars_copy[i]);
+            if (i < firstWorld.unlockedCarCount) unlock(firstWorld.cars[i]);
           }
         }
         foreach (var car in gameData.additionalDefaultCars) unlock(car);

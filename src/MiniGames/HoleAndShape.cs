@@ -20,7 +20,7 @@ namespace Assets.Code.MiniGames {
     public Hole hole => _hole;
 
     public bool isNear(Vector3 currentPosition, float tolerance) {
-      var distance = Math.Abs((currentPosition - hole.transform.position).magnitude);
+      var distance = (currentPosition - hole.transform.position).magnitude;
       return distance < tolerance;
     }
   }

@@ -24,7 +24,6 @@ using UnityEngine.Audio;
 
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.enums;
-using static com.beltelor.LORVARELLib.Concurrent.UnityCoroutine;
 
 namespace Assets.Code.Screens {
   public class BalloonPoppingScreenBinding : ScreenBehaviour, IMB_OnDrawGizmosSelected {
@@ -72,7 +71,7 @@ namespace Assets.Code.Screens {
     #endregion
 
     public class Init : DefaultScreen, IUsableScreen {
-      public override UnityEngine.GameObject gameObject => backing.gameObject;
+      public override GameObject gameObject => backing.gameObject;
       private readonly BalloonPoppingScreenBinding backing;
       private readonly UnityCoroutine spawningCoroutine;
       public override Option<IScreenAssociatedScene> associatedScene { get; }
@@ -93,8 +92,7 @@ namespace Assets.Code.Screens {
         backing.restartButton.onClick.subscribeWhileAlive(backing.gameObject, _ => {
           loading.startedLoading(false);
           eventStream.push(ScreenEventBackClicked.default_);
-          var future = sceneRef.load();
-          future.onComplete(binding => {
+          sceneRef.load().onComplete(binding => {
             eventStream.push(new ScreenEventChangeToScreen(new Init(binding, eventStream, possibleCars, sceneRef, loading)));
             loading.finishedLoading();
           });

@@ -183,7 +183,7 @@ namespace Assets.Code.Screens
     public ScreenController(
       Act<bool> setBackgroundEnabled,
       LORVARELAnalytics analytics, 
-      Subject<Assets.Code.Screens.Events.ScreenEvent> eventStream,
+      Subject<ScreenEvent> eventStream,
       IgnoreBackClicks ignoreBackPresses = null,
       ILog _log = null
     ) {

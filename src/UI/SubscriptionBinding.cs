@@ -104,7 +104,7 @@ namespace Assets.Code.UI {
 
         swipeUp.onTrue(() => expanded.value = true);
 
-        var current = Option<DG.Tweening.Sequence>.None;
+        var current = Option<Sequence>.None;
         var previousTween = Option<Tweener>.None;
 
         var iconsSequence = DOTween.Sequence();
@@ -204,9 +204,8 @@ namespace Assets.Code.UI {
 
               foreach (var seq in current) seq.Kill();
 
-              var animating = expanding;
               {
-                if (animating) backing.clickBlocker.gameObject.SetActive(true);
+                if (expanding) backing.clickBlocker.gameObject.SetActive(true);
                 backing.clickBlocker.color = expanding ? blockerColor.withAlpha(0) : blockerColor;
               }
               {
@@ -285,7 +284,7 @@ namespace Assets.Code.UI {
         var icons   = backing.icons;
         var pairs   = xpromo.apps.zip(icons.Skip(1));
         foreach (var tpl in pairs) {
-          var appUrl = baseUrl / (string) tpl._1.gridButtonSettings.iconUrl;
+          var appUrl = baseUrl / tpl._1.gridButtonSettings.iconUrl;
 
           ImageDownloader.instance
             .loadImage(appUrl, neverCache: false)

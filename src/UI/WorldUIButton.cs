@@ -48,14 +48,12 @@ namespace Assets.Code.UI {
         camera = instance.camera;
         uiDownUpForwarder = Instantiate(prefab);
 
-        PlayUI.PlayUIButton b;
-
         foreach (var init in F.opt(instance.playUIInit as StandardPlayUI.Init)) {
           uiDownUpForwarder.transform.SetParent(init.backing.transform, false);
           uiDownUpForwarder.transform.SetSiblingIndex(init.backing.goZone.transform.GetSiblingIndex() + 1);
         }
         
-        b = new PlayUI.PlayUIButton(uiDownUpForwarder,
+        var b = new PlayUI.PlayUIButton(uiDownUpForwarder,
           new[] { uiDownUpForwarder.gameObject },
           new[] { InputController.playerActions.y },
           null,
@@ -74,7 +72,7 @@ namespace Assets.Code.UI {
     }
 
     public void LateUpdate() {
-      if (initialized && (uiDownUpForwarder)) {
+      if (initialized && uiDownUpForwarder) {
         Vector2 viewportPos = camera.WorldToViewportPoint(transform.position);
         RectTransform rt = uiDownUpForwarder.transform as RectTransform;
         Vector2 size = rt.parent.GetComponent<RectTransform>().rect.size;
